@@ -1,0 +1,25 @@
+using System;
+using BelvoTia.Messages;
+
+namespace BelvoTia.MessagesHandlers
+{
+    /// <summary>
+    /// Runs an update check when the cloud asks for one.
+    /// </summary>
+    public class InstallUpdateMessageHandler : IMessageHandler<InstallUpdateMessage>
+    {
+        private readonly AppUpdater _appUpdater;
+
+        public InstallUpdateMessageHandler(AppUpdater appUpdater)
+        {
+            _appUpdater = appUpdater ?? throw new ArgumentNullException(nameof(appUpdater));
+        }
+
+        public void Handle(InstallUpdateMessage message)
+        {
+            // The false argument is passed straight to the updater, whose meaning for it lies in
+            // AppUpdater.
+            _appUpdater.CheckForUpdate(false);
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.SignalR.Client;
+using BelvoTia.SignalR.HubEvents;
+
+namespace BelvoTia.SignalR
+{
+    /// <summary>
+    /// Gives out wrappers around a SignalR hub connection so they can be replaced in tests.
+    /// </summary>
+    public interface IHubConnectionWrapperFactory
+    {
+        IHubConnectionWrapper Get();
+    }
+
+    public interface IHubConnectionWrapper
+    {
+        Task StartAsync(CancellationToken token);
+        event EventHandler<MessageArgs> OnReceiveMessage;
+        event EventHandler<ConnectionFailureMessageArgs> OnClosed;
+        event EventHandler OnReconnected;
+        event EventHandler<ConnectionFailureMessageArgs> OnReconnecting;
+        string ConnectionId { get; }
+        /// <summary>
+        /// Nullable, so a caller can tell "no state" apart from a real state.
+        /// </summary>
+        HubConnectionState? HubConnectionState { get; }
+        void Close();
+    }
+}
