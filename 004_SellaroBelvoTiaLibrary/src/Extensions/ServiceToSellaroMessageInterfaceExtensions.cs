@@ -1,5 +1,4 @@
 using System.Net;
-using BelvoTia.Common.Logging;
 using BelvoTia.Common.Messages;
 
 namespace Sellaro.BelvoTia.Library.Extensions

@@ -83,7 +83,7 @@ namespace Sellaro.BelvoTia.Library.GuiToServiceMessages
         /// </summary>
         public IServiceToSellaroMessage ConvertToAppToSellaroMessage()
         {
-            return new BelvoTia.Common.Messages.ChipAndPinResponseMessage(
+            return new global::BelvoTia.Common.Messages.ChipAndPinResponseMessage(
                 Callback,
                 Status,
                 Provider,

@@ -90,7 +90,7 @@ namespace Sellaro.BelvoTia.Library.GuiToServiceMessages
         /// </summary>
         public IServiceToSellaroMessage ConvertToAppToSellaroMessage()
         {
-            return new BelvoTia.Common.Messages.PrintElementReceiptMessage
+            return new global::BelvoTia.Common.Messages.PrintElementReceiptMessage
             {
                 Amount = Amount,
                 AppBlobId = AppBlobId,

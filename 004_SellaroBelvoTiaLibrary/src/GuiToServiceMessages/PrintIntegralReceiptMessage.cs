@@ -73,7 +73,7 @@ namespace Sellaro.BelvoTia.Library.GuiToServiceMessages
         /// </summary>
         public IServiceToSellaroMessage ConvertToAppToSellaroMessage()
         {
-            return new BelvoTia.Common.Messages.PrintIntegralReceiptMessage
+            return new global::BelvoTia.Common.Messages.PrintIntegralReceiptMessage
             {
                 AppBlobId = AppBlobId,
                 AppVersion = AppVersion,

@@ -40,7 +40,7 @@ namespace Sellaro.BelvoTia.Library.GuiToServiceMessages
         /// </summary>
         public IServiceToSellaroMessage ConvertToAppToSellaroMessage()
         {
-            return new BelvoTia.Common.Messages.PrintRecieptMessage
+            return new global::BelvoTia.Common.Messages.PrintRecieptMessage
             {
                 AppBlobId = AppBlobId,
                 AppId = AppId,

@@ -51,7 +51,6 @@ namespace Sellaro.BelvoTia.Library.PrinterService
                 // Advancing the page here drives both the next QueryPageSettings and HasMorePages.
                 CurrentPageNumber++;
                 e.HasMorePages = CurrentPageNumber <= PageCount;
-                graphics.Dispose();
             };
 
             Print();
@@ -66,7 +65,7 @@ namespace Sellaro.BelvoTia.Library.PrinterService
 
         private static void SetPageSettings(QueryPageSettingsEventArgs e, Document page)
         {
-            e.PageSettings.Landscape = page.Orientation == Orientation.Landscape;
+            e.PageSettings.Landscape = page.Orientation == DocumentOrientation.Landscape90Degrees;
             // Sets the custom paper size in hundredths of an inch from the page's millimetres. For
             // example, an 80 mm by 150 mm page becomes 315 by 591.
             e.PageSettings.PaperSize = new PaperSize("Custom", MeasurementConversions.ToDocumentUnits(page.Width),

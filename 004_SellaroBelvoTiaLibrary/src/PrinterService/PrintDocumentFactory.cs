@@ -11,7 +11,7 @@ namespace Sellaro.BelvoTia.Library.PrinterService
         /// Builds a print document with all its renderers sharing one ExtendedGraphics, so page
         /// setup and element drawing act on the same graphics state.
         /// </summary>
-        public IPrintDocument MakePrintDocument(MultiPageDocument multiPageDocument, App.Common.Data.SellaroPrinter printer)
+        public IPrintDocument MakePrintDocument(MultiPageDocument multiPageDocument, global::BelvoTia.Common.Data.SellaroPrinter printer)
         {
             var extendedGraphics = new ExtendedGraphics();
             return new PrintDocument(extendedGraphics)

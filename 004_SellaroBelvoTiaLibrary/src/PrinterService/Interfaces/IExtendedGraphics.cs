@@ -39,6 +39,6 @@ namespace Sellaro.BelvoTia.Library.PrinterService.Interfaces
         /// <summary>
         /// Apply this after the orientation, since the reversal assumes the page is already turned.
         /// </summary>
-        void Apply(Documents.Document document, BelvoTia.Common.Data.SellaroPrinter printer);
+        void Apply(Documents.Document document, global::BelvoTia.Common.Data.SellaroPrinter printer);
     }
 }

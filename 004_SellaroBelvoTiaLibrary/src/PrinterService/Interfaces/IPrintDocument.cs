@@ -12,7 +12,7 @@ namespace Sellaro.BelvoTia.Library.PrinterService.Interfaces
         IList<Documents.Document> Pages { get; set; }
         IPageRenderer PageRenderer { get; set; }
         PrinterSettings PrinterSettings { get; set; }
-        BelvoTia.Common.Data.SellaroPrinter Printer { get; set; }
+        global::BelvoTia.Common.Data.SellaroPrinter Printer { get; set; }
         string DocumentName { get; set; }
         void DoPrint();
         PrintController PrintController { get; set; }

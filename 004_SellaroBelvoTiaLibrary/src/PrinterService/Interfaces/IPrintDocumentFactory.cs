@@ -7,6 +7,6 @@ namespace Sellaro.BelvoTia.Library.PrinterService.Interfaces
     /// </summary>
     public interface IPrintDocumentFactory
     {
-        IPrintDocument MakePrintDocument(Documents.MultiPageDocument document, BelvoTia.Common.Data.SellaroPrinter printer);
+        IPrintDocument MakePrintDocument(Documents.MultiPageDocument document, global::BelvoTia.Common.Data.SellaroPrinter printer);
     }
 }
