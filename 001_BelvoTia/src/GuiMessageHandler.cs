@@ -3,7 +3,7 @@ using System.Drawing.Printing;
 using System.Linq;
 using log4net;
 using BelvoTia.CashDrawers;
-using BelvoTia.Common.Messages;
+using UpdateServiceDetailsMessage = BelvoTia.Common.Messages.UpdateServiceDetailsMessage;
 using Sellaro.IPC;
 using Sellaro.IPC.Messages;
 using Sellaro.BelvoTia.Library;
@@ -16,7 +16,7 @@ using Document = Sellaro.Documents.Document;
 using DocumentElement = Sellaro.Documents.DocumentElement;
 using Position = Sellaro.Documents.Position;
 using TextElement = Sellaro.Documents.TextElement;
-using TextStyles = Sellaro.Documents.TextStyles;
+using FontStyleType = Sellaro.Documents.FontStyleType;
 
 namespace BelvoTia
 {
@@ -96,7 +96,7 @@ namespace BelvoTia
                             {
                                 FontName = "Arial",
                                 FontSize = 12,
-                                FontStyle = TextStyles.Normal,
+                                FontStyle = FontStyleType.Regular,
                                 Position = new Position(15, 20),
                                 Rotation = 0,
                                 Text = "TEST"

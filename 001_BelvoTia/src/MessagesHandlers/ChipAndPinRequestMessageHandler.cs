@@ -69,6 +69,8 @@ namespace BelvoTia.MessagesHandlers
                         TransactionCode = message.TransactionCode,
                         Printer = message.Printer,
                         Callback = message.Callback,
+                        YesPayReceiptPort = _config.UserSettings.YesPayReceiptPort,
+                        YesPayTerminalPort = _config.UserSettings.YesPayTerminalPort,
                         IntegralMerchantAddress = _config.UserSettings.IntegralMerchantAddress,
                         IntegralMerchantName = _config.UserSettings.IntegralMerchantName,
                         IntegralGuardianV14 = _config.UserSettings.IntegralUseGuardian14,

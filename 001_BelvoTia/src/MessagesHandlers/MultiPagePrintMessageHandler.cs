@@ -1,6 +1,4 @@
 using System.Windows.Forms;
-using Sellaro.BoxOffice.Messages.Local;
-using Sellaro.Logging;
 using BelvoTia.Messages;
 using BelvoTia.Printing.Queuing;
 using log4net;

@@ -57,7 +57,7 @@ namespace BelvoTia.Printing
         /// </summary>
         public void ApplyOrientation(Document document)
         {
-            if (document.Orientation != PrintOrientation.Landscape)
+            if (document.Orientation != DocumentOrientation.Landscape90Degrees)
             {
                 return;
             }

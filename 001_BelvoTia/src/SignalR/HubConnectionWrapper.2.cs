@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.SignalR.Client;
-using BelvoTia.SignalR.HubEvents;
 
 namespace BelvoTia.SignalR
 {

@@ -4,9 +4,7 @@ using System.Windows.Forms;
 using log4net;
 using BelvoTia.Common.Data;
 using Sellaro.BelvoTia.Library;
-using Sellaro.Printing;
 using Sellaro.Common;
-using Sellaro.Logging;
 using Sellaro.Documents;
 
 namespace BelvoTia.Printing.FGL

@@ -70,7 +70,7 @@ namespace BelvoTia.Printing.WindowsStd
                     // PaperSize takes hundredths of an inch, so a 50 mm width becomes about 197
                     // after conversion and rounding.
                     printDocument.DefaultPageSettings.PaperSize = new PaperSize("Custom", ToDocumentUnits(document.Width), ToDocumentUnits(document.Height));
-                    if (document.Orientation == PageOrientation.Landscape)
+                    if (document.Orientation == DocumentOrientation.Landscape90Degrees)
                         printDocument.DefaultPageSettings.Landscape = true;
 
                     // Must run after DocumentName is set, because the PDF file name is built from
@@ -255,7 +255,7 @@ namespace BelvoTia.Printing.WindowsStd
                 // In Render mode the text is shifted by one line height, along x for positive
                 // rotation and along y otherwise, before the element transform, and then centred
                 // vertically on that line.
-                if (_rotationMode == RotationMode.Render)
+                if (_rotationMode == RotationMode.EvenPages)
                 {
                     //NOTE: the .NET printing coordinate system isn't the same as what FGL uses and the .NET canvas
                     //uses. This translate gets the coordinates to line up.
@@ -300,7 +300,7 @@ namespace BelvoTia.Printing.WindowsStd
                     case BarcodeType.Code128:
                         Render1DBarcode(element, labelHeight);
                         break;
-                    case BarcodeType.Qr:
+                    case BarcodeType.QRCode:
                         RenderQrCode(element, labelHeight);
                         break;
                     default:
