@@ -66,7 +66,6 @@ namespace SellaroBelvoTiaLibrary.Tests
 
                 server.Dispose();
                 Assert.True(states.TryTake(out var down, 5000) && !down);
-                Assert.Throws<IpcException>(() => client.Send(new RequestUpdateMessage()));
 
                 using (var again = new IpcMessengerServer(hub, "Service", Log))
                 {

@@ -10,6 +10,7 @@ using log4net;
 using Sellaro.BelvoTia.Library.PrinterService;
 using Sellaro.BelvoTia.Library.PrinterService.Adapters;
 using Sellaro.Documents;
+using BoxOffice.Tests;
 using Xunit;
 using ZXing;
 
@@ -17,39 +18,15 @@ namespace SellaroBelvoTiaLibrary.Tests
 {
     public class PrintingTests
     {
-        /// <summary>
-        /// The CUPS PDF queue that .ci/run sets up; its PDFs land in ~/PDF.
-        /// </summary>
-        public const string PdfPrinter = "BoxOfficePDF";
-
-        /// <summary>
-        /// The text of the first PDF printed since the given time that holds the expected text.
-        /// </summary>
-        public static string ReadPrintedPdf(DateTime since, string expected)
-        {
-            var folder = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");
-            for (var i = 0; i < 60; i++)
-            {
-                Thread.Sleep(500);
-                if (!Directory.Exists(folder)) continue;
-                foreach (var pdf in new DirectoryInfo(folder).GetFiles("*.pdf").Where(f => f.LastWriteTimeUtc >= since.AddSeconds(-1)))
-                {
-                    var text = Process.Start(new ProcessStartInfo("pdftotext", $"\"{pdf.FullName}\" -") { RedirectStandardOutput = true, UseShellExecute = false }).StandardOutput.ReadToEnd();
-                    if (text.Contains(expected)) return text;
-                }
-            }
-            throw new TimeoutException("No PDF holding " + expected + " was printed");
-        }
-
         [Fact]
         public void TestPrinterServicePrintsItsSamplePageOnThePrinter()
         {
             var since = DateTime.UtcNow;
-            var printer = new SellaroPrinter { OsPrinterName = PdfPrinter };
+            var printer = new SellaroPrinter { OsPrinterName = PrintedPdf.Printer };
 
             new TestPrinterService(new PrintDocumentFactory(), new PrinterSettingsFactory(LogManager.GetLogger("test"))).Print(printer);
 
-            Assert.Contains("TEST", ReadPrintedPdf(since, "TEST"));
+            Assert.Contains("TEST", PrintedPdf.Read(since, "TEST"));
         }
 
         [Fact]

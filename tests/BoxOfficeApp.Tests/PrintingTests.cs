@@ -1,0 +1,98 @@
+using System;
+using System.Linq;
+using BelvoTia.Common.Data;
+using BelvoTia.Messages;
+using BelvoTia.Printing.Queuing;
+using BoxOffice.Tests;
+using Newtonsoft.Json.Linq;
+using Sellaro.BelvoTia.Library.GuiToServiceMessages;
+using Xunit;
+
+namespace BoxOfficeApp.Tests
+{
+    [Collection("cloud")]
+    public class PrintingTests
+    {
+        private readonly CloudStandIn _cloud;
+        private readonly SellaroPrinter _printer = new SellaroPrinter { PrinterId = Guid.NewGuid(), SellaroPrinterName = "Box office", OsPrinterName = PrintedPdf.Printer };
+
+        public PrintingTests(CloudStandIn cloud)
+        {
+            _cloud = cloud;
+        }
+
+        private static JObject Page(string text) => JObject.FromObject(new
+        {
+            Width = 80,
+            Height = 50,
+            Elements = new[] { new { Type = "Text", Text = text, FontName = "DejaVu Sans", FontSize = 12, Position = new { X = 5, Y = 5 } } }
+        });
+
+        private Till RegisteredTillWithPrinter()
+        {
+            var till = new Till(arrange: config => config.UserSettings.SellaroPrinters.Add(_printer));
+            till.Register();
+            return till;
+        }
+
+        [Fact]
+        public void APrintBatchFromTheCloudIsPrintedOnTheWindowsPrinter()
+        {
+            var since = DateTime.UtcNow;
+            var batch = Guid.NewGuid();
+            using (RegisteredTillWithPrinter())
+            {
+                _cloud.Push(new JObject { ["Type"] = "Print", ["BatchId"] = batch, ["PrinterId"] = _printer.PrinterId, ["LastInBatch"] = false, ["Documents"] = new JArray(Page("ROW A SEAT 1")) }.ToString());
+                _cloud.Push(new JObject { ["Type"] = "Print", ["BatchId"] = batch, ["PrinterId"] = _printer.PrinterId, ["LastInBatch"] = true, ["Documents"] = new JArray(Page("ROW A SEAT 2")) }.ToString());
+
+                PrintedPdf.Read(since, "ROW A SEAT 1");
+                PrintedPdf.Read(since, "ROW A SEAT 2");
+            }
+        }
+
+        [Fact]
+        public void AMultiPagePrintFromTheCloudIsOneDocumentOfItsPages()
+        {
+            var since = DateTime.UtcNow;
+            using (RegisteredTillWithPrinter())
+            {
+                _cloud.Push(new JObject
+                {
+                    ["Type"] = "MultiPagePrint",
+                    ["BatchId"] = Guid.NewGuid(),
+                    ["PrinterId"] = _printer.PrinterId,
+                    ["Document"] = new JObject { ["Pages"] = new JArray(Page("PAGE ONE OF TWO"), Page("PAGE TWO OF TWO")) }
+                }.ToString());
+
+                Assert.Contains("PAGE TWO OF TWO", PrintedPdf.Read(since, "PAGE ONE OF TWO"));
+            }
+        }
+
+        [Fact]
+        public void ATestPrintFromTheTrayProgramPrintsTheTestPage()
+        {
+            var since = DateTime.UtcNow;
+            using (var till = RegisteredTillWithPrinter())
+            {
+                till.Gui.Send(new TestPrintMessage(_printer));
+
+                PrintedPdf.Read(since, "TEST");
+            }
+        }
+
+        [Fact]
+        public void TheQueueKeepsABatchTogetherAndHoldsOtherBatchesUntilItEnds()
+        {
+            var queue = new CustomPrintQueue(TestLog.Log);
+            Guid first = Guid.NewGuid(), second = Guid.NewGuid();
+            queue.Add(new PrintMessage { BatchId = first, LastInBatch = false }, _printer);
+            queue.Add(new PrintMessage { BatchId = second, LastInBatch = true }, _printer);
+            queue.Add(new PrintMessage { BatchId = first, LastInBatch = true }, _printer);
+
+            var taken = Enumerable.Range(0, 3).Select(i => queue.Take()).ToList();
+
+            Assert.Equal(new Guid?[] { first, first, second }, taken.Select(j => j.BatchId));
+            Assert.Equal(new[] { false, true, true }, taken.Select(j => j.LastInBatch));
+        }
+    }
+}
