@@ -17,6 +17,11 @@ namespace WeltaZo
         private Thread _pollThread;
         private static bool _debugging;
         private ILog _logger;
+        /// <summary>
+        /// The app this service started. Mono names a managed process after its runtime, not its
+        /// assembly, so there the app is found by this id rather than by name.
+        /// </summary>
+        private int? _appProcessId;
 
         public WeltaZo()
         {
@@ -132,6 +137,7 @@ namespace WeltaZo
                         UseShellExecute = false
                     }
                 );
+                _appProcessId = appProcess.Id;
             }
             return appProcess;
         }
@@ -150,7 +156,20 @@ namespace WeltaZo
             {
                 throw new Exception("Help! There is more than one app process!");
             }
-            return matchingProcesses.FirstOrDefault();
+            return matchingProcesses.FirstOrDefault() ?? StartedAppProcess();
+        }
+
+        private Process StartedAppProcess()
+        {
+            try
+            {
+                return _appProcessId.HasValue ? Process.GetProcessById(_appProcessId.Value) : null;
+            }
+            catch (ArgumentException)
+            {
+                // It has exited.
+                return null;
+            }
         }
 
         private static void Main()
