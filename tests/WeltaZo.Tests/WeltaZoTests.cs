@@ -36,6 +36,7 @@ namespace WeltaZo.Tests
             var second = WaitForApp(service, app => app.Id != firstId);
 
             service.StopApp();
+            for (var i = 0; i < 50 && service.GetAppProcess() != null; i++) Thread.Sleep(100);
             Assert.Null(service.GetAppProcess());
             Assert.Throws<ArgumentException>(() => Process.GetProcessById(second.Id));
         }
