@@ -163,7 +163,8 @@ namespace WeltaZo
         {
             try
             {
-                return _appProcessId.HasValue ? Process.GetProcessById(_appProcessId.Value) : null;
+                var appProcess = _appProcessId.HasValue ? Process.GetProcessById(_appProcessId.Value) : null;
+                return appProcess?.HasExited == false ? appProcess : null;
             }
             catch (ArgumentException)
             {

@@ -108,7 +108,7 @@ namespace ZaldeVel
 
         public void Visit(ErrorOccurredMessage message)
         {
-            if (message.ErrorMessageVisitorSource == ErrorMessageVisitorSource.AppRegistration)
+            if (message.ErrorMessageVisitorSource == ErrorMessageVisitorSource.RegisterMe)
             {
                 switch (message.Message)
                 {

@@ -24,16 +24,16 @@ namespace ZaldeVel
         {
             switch (updateAppStatus)
             {
-                case UpdateAppStatus.CheckingForUpdate:
+                case UpdateAppStatus.CheckingForUpdates:
                     DisplayNotification(AppConstants.CheckingForUpdate, AppConstants.CheckingForUpdateDetail, false);
                     break;
-                case UpdateAppStatus .NoUpdatesAvailable:
+                case UpdateAppStatus.UpdateNotAvailable:
                     DisplayNotification(AppConstants.NoUpdatesAvailable, AppConstants.NoUpdatesAvailableDetail, false);
                     break;
-                case UpdateAppStatus.InstallingUpdate:
+                case UpdateAppStatus.InstallingAvailableUpdate:
                     DisplayNotification(AppConstants.InstallingUpdates, AppConstants.InstallingUpdatesDetail, false);
                     break;
-                case UpdateAppStatus.UpdateCheckFailed:
+                case UpdateAppStatus.ErrorCheckingForUpdates:
                     DisplayNotification(AppConstants.UpdateCheckFailed, AppConstants.UpdateCheckFailedDetails, true);
                     break;
                 case UpdateAppStatus.UpdateSuccessful:

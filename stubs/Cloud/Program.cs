@@ -2,7 +2,7 @@
 // that serves what BoxOfficeApp and the tray program call, keeps everything it receives so that a
 // run can be checked, and lets a person push hub messages, bar an app and publish an installer.
 //
-//   /hub                         SignalR hub; clients call "sendMessage" handlers with one string
+//   /                            SignalR hub; clients call "sendMessage" handlers with one string
 //   POST /api/ping               GET /api/isappbarred     POST /api/logclientmessage     GET /health
 //   POST /api/v2/{client}/register            registers with the token configured under Clients
 //   POST /api/v2/{client}/{messageType}       any other message from a registered app
@@ -28,7 +28,7 @@ var app = builder.Build();
 var cloud = app.Services.GetRequiredService<Cloud>();
 var tokens = builder.Configuration.GetSection("Clients").GetChildren().ToDictionary(c => c.Key, c => c.Value);
 
-app.MapHub<AppHub>("/hub");
+app.MapHub<AppHub>("");
 
 app.MapPost("/api/ping", async (HttpRequest request) => { await cloud.Keep("ping", request); return Results.Ok(); });
 app.MapPost("/api/logclientmessage", async (HttpRequest request) => { await cloud.Keep("log", request); return Results.Ok(); });

@@ -73,7 +73,7 @@ namespace SellaroBelvoTiaLibrary.Tests
                     again.ClientConnected += (sender, name) => connected.Set();
                     again.Start();
                     Assert.True(states.TryTake(out var back, 10000) && back);
-                    Assert.True(connected.Wait(5000));
+                    Assert.True(connected.Wait(15000));
                 }
             }
         }

@@ -90,4 +90,46 @@ namespace IntegralCcAddin
 		//     Referred
 		TRANSINFO_RC_REFERRED = 4,
 	}
+
+	// Summary:
+	//     The till's merchant details, printed on receipts
+	public interface TTillInformation
+	{
+		string strMerchantName { get; set; }
+		string strAddressLine1 { get; set; }
+		string strAddressLine2 { get; set; }
+		string strAddressLine3 { get; set; }
+		string strTillNumber { get; set; }
+	}
+
+	// Summary:
+	//     What the terminal reports of a transaction
+	public interface TTransactionInfo
+	{
+		string strEmvAppicationId { get; set; }
+		string strPanLast4Digits { get; set; }
+		string strAuthorisationCode { get; set; }
+		string strMerchantNo { get; set; }
+		TRANSINFO_RESPONSECODE lResponseCode { get; set; }
+		TRANSINFO_CUSTOMERVERIFICATION lCustomerVerification { get; set; }
+		int lTransactionRefNo { get; set; }
+		int lDataEntryMethod { get; set; }
+	}
+
+	// Summary:
+	//     Runs one transaction on the terminal, filling the till and transaction details
+	public interface TTransactionHook
+	{
+		bool Process3(INTEGRAL_TRANSACTIONTYPE transactionType, int amount, string reference, ref TTillInformation tillInformation, ref TTransactionInfo transactionInfo);
+	}
+
+	// Summary:
+	//     The receipts of the current transaction, by index
+	public interface TReceiptProvider
+	{
+		int GetReceiptCount();
+		string GetReceiptText(int index);
+		INTEGRAL_RECEIPTTYPE GetReceiptType(int index);
+		bool IsSignatureRequired(int index);
+	}
 }

@@ -1,5 +1,7 @@
 using System;
 using System.Diagnostics;
+using System.IO;
+using System.Linq;
 using System.Threading;
 
 namespace ZaldeVel.Win32
@@ -25,7 +27,22 @@ namespace ZaldeVel.Win32
                 return;
             }
 
-            action();
+            // Mono's named mutexes are not shared between processes, so a lock on a file named
+            // after the key keeps the one copy there.
+            var name = new string((_key + Process.GetCurrentProcess().SessionId).Select(c => char.IsLetterOrDigit(c) ? c : '_').ToArray());
+            using (var instance = new FileStream(Path.Combine(Path.GetTempPath(), name + ".lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
+            {
+                try
+                {
+                    instance.Lock(0, 1);
+                }
+                catch (IOException)
+                {
+                    return;
+                }
+
+                action();
+            }
             mutex.ReleaseMutex();
         }
     }

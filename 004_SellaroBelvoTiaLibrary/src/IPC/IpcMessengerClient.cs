@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.IO.Pipes;
 using System.Threading;
+using System.Windows.Forms;
 using log4net;
 using Sellaro.IPC.Messages;
 
@@ -20,18 +21,37 @@ namespace Sellaro.IPC
         private readonly ILog _log;
         private volatile NamedPipeClientStream _pipe;
         private volatile bool _disposed;
+        private ApartmentState _threadAppartmentState = ApartmentState.MTA;
+        private Control _windowThread;
 
         public IpcMessengerClient(string name, string hubIdentifier, string serverName, ILog log)
         {
             _name = name;
             _pipeName = IpcFrame.PipeName(hubIdentifier, serverName);
             _log = log;
+            // Under Mono a thread blocked reading the pipe holds the process open when it ends.
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => Dispose();
         }
 
         /// <summary>
-        /// The apartment of the thread that raises MessageReceived and ConnectedChanged.
+        /// The apartment of the thread that raises MessageReceived and ConnectedChanged. STA raises
+        /// them on the window thread that sets it, whose message loop draws the windows they show;
+        /// they run there without its synchronization context, so a handler that waits on a task
+        /// does not wait on itself.
         /// </summary>
-        public ApartmentState ThreadAppartmentState { get; set; } = ApartmentState.MTA;
+        public ApartmentState ThreadAppartmentState
+        {
+            get => _threadAppartmentState;
+            set
+            {
+                _threadAppartmentState = value;
+                if (value == ApartmentState.STA && _windowThread == null)
+                {
+                    _windowThread = new Control();
+                    _ = _windowThread.Handle;
+                }
+            }
+        }
 
         public event EventHandler<IpcMessageEventArgs> MessageReceived;
 
@@ -44,7 +64,6 @@ namespace Sellaro.IPC
         {
             Connect();
             var reader = new Thread(ReadMessages) { IsBackground = true, Name = "IpcReadThread" };
-            reader.SetApartmentState(ThreadAppartmentState);
             reader.Start();
         }
 
@@ -88,12 +107,15 @@ namespace Sellaro.IPC
         {
             while (!_disposed)
             {
-                ConnectedChanged?.Invoke(this, new IpcConnectedChangedEventArgs(true));
+                Raise(() => ConnectedChanged?.Invoke(this, new IpcConnectedChangedEventArgs(true)));
                 try
                 {
                     object message;
                     while ((message = IpcFrame.Read(_pipe)) != null)
-                        MessageReceived?.Invoke(this, new IpcMessageEventArgs((IpcMessage)message));
+                    {
+                        var received = new IpcMessageEventArgs((IpcMessage)message);
+                        Raise(() => MessageReceived?.Invoke(this, received));
+                    }
                 }
                 catch (Exception e) when (!_disposed)
                 {
@@ -107,9 +129,32 @@ namespace Sellaro.IPC
                 _pipe?.Dispose();
                 _pipe = null;
                 if (_disposed) return;
-                ConnectedChanged?.Invoke(this, new IpcConnectedChangedEventArgs(false));
+                Raise(() => ConnectedChanged?.Invoke(this, new IpcConnectedChangedEventArgs(false)));
                 Reconnect();
             }
+        }
+
+        private void Raise(Action raise)
+        {
+            if (ThreadAppartmentState != ApartmentState.STA)
+            {
+                raise();
+                return;
+            }
+
+            _windowThread.BeginInvoke((Action)(() =>
+            {
+                var context = SynchronizationContext.Current;
+                SynchronizationContext.SetSynchronizationContext(null);
+                try
+                {
+                    raise();
+                }
+                finally
+                {
+                    SynchronizationContext.SetSynchronizationContext(context);
+                }
+            }));
         }
 
         private void Reconnect()

@@ -105,6 +105,14 @@ namespace Sellaro.IPC
                         NamedPipeServerStream.MaxAllowedServerInstances, PipeTransmissionMode.Byte);
                     _listening.WaitForConnection();
                     var pipe = _listening;
+                    if (_disposed)
+                    {
+                        // Closing a listening pipe does not wake a wait for a client here, so the
+                        // wait may still take one.
+                        pipe.Dispose();
+                        return;
+                    }
+
                     new Thread(() => ServeClient(pipe)) { IsBackground = true, Name = "IpcClientThread" }.Start();
                 }
                 catch (Exception e) when (!_disposed)

@@ -129,7 +129,7 @@ namespace ZaldeVel.ChipAndPin.ElementPayments
             // A customer-not-present sale is flagged as cardholder absent and switches the
             // terminal to manual card entry.
             elementPaymentRequest.CardHolderPresentCode = customerNotPresent
-                ? CardHolderPresentCode.Absent
+                ? CardHolderPresentCode.NotPresent
                 : CardHolderPresentCode.Present;
             elementPaymentRequest.InvokeManualEntry = customerNotPresent;
         }

@@ -12,7 +12,7 @@ namespace ZaldeVel.ChipAndPin.ElementPayments
     /// Builds the Element pieces for one chip and pin run from the settings carried in the request
     /// message.
     /// </summary>
-    internal class Factory : ZaldeVel.ChipAndPin.Interface.Factory
+    internal class Factory : Interface.Factory
     {
         private readonly IElementClientFactory _elementClientFactory;
         private readonly IMap<ElementPaymentsResponse, ElementPaymentsPaymentResult> _responseMapper;
