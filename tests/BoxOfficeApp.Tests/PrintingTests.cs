@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Threading;
 using BelvoTia.Common.Data;
 using BelvoTia.Messages;
 using BelvoTia.Printing.Queuing;
@@ -66,6 +68,33 @@ namespace BoxOfficeApp.Tests
 
                 Assert.Contains("PAGE TWO OF TWO", PrintedPdf.Read(since, "PAGE ONE OF TWO"));
             }
+        }
+
+        [Fact]
+        public void PrintsForATicketPrinterReachItAsFgl()
+        {
+            var folder = Path.Combine("/tmp/winspool", "BOCA-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            var boca = new SellaroPrinter { PrinterId = Guid.NewGuid(), OsPrinterName = Path.GetFileName(folder), PrintUsingFgl = true, FglDpi = SellaroPrinterDpi.x304 };
+            using (var till = new Till(arrange: config => config.UserSettings.SellaroPrinters.Add(boca)))
+            {
+                till.Register();
+
+                _cloud.Push(new JObject { ["Type"] = "Print", ["BatchId"] = Guid.NewGuid(), ["PrinterId"] = boca.PrinterId, ["LastInBatch"] = true, ["Documents"] = new JArray(Page("ROW B SEAT 7")) }.ToString());
+                Assert.Contains("<HW1,1>ROW B SEAT 7", Job(folder, 1));
+
+                _cloud.Push(new JObject { ["Type"] = "MultiPagePrint", ["PrinterId"] = boca.PrinterId, ["Document"] = new JObject { ["Pages"] = new JArray(Page("PAGE 1"), Page("PAGE 2")) } }.ToString());
+                var pages = Job(folder, 2);
+                Assert.True(pages.IndexOf("PAGE 1") < pages.IndexOf("PAGE 2"), pages);
+            }
+        }
+
+        private static string Job(string folder, int number)
+        {
+            var job = Path.Combine(folder, $"job-{number}.fgl");
+            for (var i = 0; i < 100 && !File.Exists(job); i++) Thread.Sleep(200);
+            Thread.Sleep(500);
+            return File.ReadAllText(job);
         }
 
         [Fact]
