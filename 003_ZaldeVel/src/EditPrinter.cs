@@ -30,21 +30,7 @@ namespace ZaldeVel
             FormLayout.AddField(this, "", printReversedBox, 147);
             FormLayout.AddField(this, "Offset across (1/100 in):", translateXBox, 179);
             FormLayout.AddField(this, "Offset down (1/100 in):", translateYBox, 211);
-            var okButton = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(407, 250), Size = new Size(100, 28) };
-            var cancelButton = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(515, 250), Size = new Size(100, 28) };
-            Controls.Add(okButton);
-            Controls.Add(cancelButton);
-            AcceptButton = okButton;
-            CancelButton = cancelButton;
-            ClientSize = new Size(628, 292);
-            FormBorderStyle = FormBorderStyle.FixedSingle;
-            MaximizeBox = false;
-            MinimizeBox = false;
-            ShowIcon = false;
-            ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
-            Text = "Add/Edit Printer";
-            TopMost = true;
+            FormLayout.MakeDialog(this, "Add/Edit Printer", 250);
 
             systemPrinterBox.Text = printer.OsPrinterName;
             sellaroPrinterNameBox.Text = printer.SellaroPrinterName ?? string.Empty;

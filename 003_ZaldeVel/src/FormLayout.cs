@@ -4,7 +4,7 @@ using System.Windows.Forms;
 namespace ZaldeVel
 {
     /// <summary>
-    /// Places a labelled field in the layout that EditCashDrawer uses.
+    /// Lays out dialogs as EditCashDrawer is: labelled fields, then OK and Cancel at the bottom right.
     /// </summary>
     internal static class FormLayout
     {
@@ -14,6 +14,25 @@ namespace ZaldeVel
             box.Location = new Point(211, top);
             box.Size = new Size(parent is TabPage ? 360 : 403, 22);
             parent.Controls.Add(box);
+        }
+
+        internal static void MakeDialog(Form dialog, string title, int buttonsTop)
+        {
+            var okButton = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(407, buttonsTop), Size = new Size(100, 28) };
+            var cancelButton = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(515, buttonsTop), Size = new Size(100, 28) };
+            dialog.Controls.Add(okButton);
+            dialog.Controls.Add(cancelButton);
+            dialog.AcceptButton = okButton;
+            dialog.CancelButton = cancelButton;
+            dialog.ClientSize = new Size(628, buttonsTop + 42);
+            dialog.FormBorderStyle = FormBorderStyle.FixedSingle;
+            dialog.MaximizeBox = false;
+            dialog.MinimizeBox = false;
+            dialog.ShowIcon = false;
+            dialog.ShowInTaskbar = false;
+            dialog.StartPosition = FormStartPosition.CenterParent;
+            dialog.Text = title;
+            dialog.TopMost = true;
         }
     }
 }

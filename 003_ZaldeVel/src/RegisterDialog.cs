@@ -1,4 +1,3 @@
-using System.Drawing;
 using System.Windows.Forms;
 
 namespace ZaldeVel
@@ -14,23 +13,11 @@ namespace ZaldeVel
 
         public RegisterDialog()
         {
-            var okButton = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(407, 120), Size = new Size(100, 28) };
-            var cancelButton = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(515, 120), Size = new Size(100, 28) };
             FormLayout.AddField(this, "Sellaro client name:", clientNameBox, 19);
             FormLayout.AddField(this, "App name:", appNameBox, 51);
             FormLayout.AddField(this, "Registration token:", registrationTokenBox, 83);
-            Controls.Add(okButton);
-            Controls.Add(cancelButton);
-            AcceptButton = okButton;
-            CancelButton = cancelButton;
-            ClientSize = new Size(628, 162);
-            FormBorderStyle = FormBorderStyle.FixedSingle;
-            MaximizeBox = false;
-            MinimizeBox = false;
-            ShowIcon = false;
+            FormLayout.MakeDialog(this, "Register BoxOffice App", 120);
             StartPosition = FormStartPosition.CenterScreen;
-            Text = "Register BoxOffice App";
-            TopMost = true;
         }
 
         public string ClientName => clientNameBox.Text.Trim();
