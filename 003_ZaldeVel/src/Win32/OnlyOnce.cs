@@ -16,8 +16,8 @@ namespace ZaldeVel.Win32
         }
 
         /// <summary>
-        /// The action runs only if the named mutex is acquired without waiting. Otherwise this
-        /// returns at once and the action never runs.
+        /// The action runs only if the named mutex and the lock on the key's file are acquired
+        /// without waiting. Otherwise this returns at once and the action never runs.
         /// </summary>
         public void Enter(System.Action action)
         {
