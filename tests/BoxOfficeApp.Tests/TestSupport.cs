@@ -45,19 +45,9 @@ namespace BoxOfficeApp.Tests
         public const string Token = "venue-registration-token";
         private readonly Process _process;
 
-        public static string Root
-        {
-            get
-            {
-                var folder = AppDomain.CurrentDomain.BaseDirectory;
-                while (!File.Exists(Path.Combine(folder, "BoxOffice.slnx"))) folder = Path.GetDirectoryName(folder);
-                return folder;
-            }
-        }
-
         public CloudStandIn()
         {
-            var cloud = Path.Combine(Root, "stubs", "Cloud");
+            var cloud = Path.Combine(BoxOffice.Tests.Repository.Root, "stubs", "Cloud");
             _process = Process.Start(new ProcessStartInfo("dotnet", $"\"{Path.Combine(cloud, "bin", "Debug", "net10.0", "Cloud.dll")}\" --urls {Url}")
             {
                 WorkingDirectory = cloud,

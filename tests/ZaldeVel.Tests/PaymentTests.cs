@@ -36,7 +36,7 @@ namespace ZaldeVel.Tests
             }
         }
 
-        private static readonly string Stubs = Path.Combine(Root(), "stubs");
+        private static readonly string Stubs = Path.Combine(BoxOffice.Tests.Repository.Root, "stubs");
         private readonly Service _service = new Service();
         private readonly Manager _manager;
         private Process _standIn;
@@ -50,13 +50,6 @@ namespace ZaldeVel.Tests
         {
             _manager.Dispose();
             if (_standIn != null && !_standIn.HasExited) _standIn.Kill();
-        }
-
-        private static string Root()
-        {
-            var folder = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(folder, "BoxOffice.slnx"))) folder = Path.GetDirectoryName(folder);
-            return folder;
         }
 
         private static int FreePort()
