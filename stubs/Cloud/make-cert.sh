@@ -5,7 +5,8 @@ set -euo pipefail
 cd "$(dirname "$0")"
 mkdir -p certs && cd certs
 if [ ! -f localhost.crt ]; then
-  openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=BoxOffice cloud stand-in CA" \
+  # A name of its own each time, so that Mono's store takes a new authority beside an older one.
+  openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=BoxOffice cloud stand-in CA $(date +%s%N)" \
     -keyout ca.key -out ca.crt 2>/dev/null
   openssl req -newkey rsa:2048 -nodes -subj "/CN=localhost" -keyout localhost.key -out localhost.csr 2>/dev/null
   printf "subjectAltName=DNS:localhost\nbasicConstraints=CA:FALSE\nextendedKeyUsage=serverAuth\n" > san.ext
