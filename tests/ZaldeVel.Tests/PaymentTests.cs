@@ -23,21 +23,8 @@ namespace ZaldeVel.Tests
     /// </summary>
     public class PaymentTests : IDisposable
     {
-        private class Service : IIpcMessageSender
-        {
-            public readonly BlockingCollection<IpcMessage> Sent = new BlockingCollection<IpcMessage>();
-            public void Send(IpcMessage message) => Sent.Add(message);
-
-            public T Next<T>(Func<T, bool> match = null) where T : IpcMessage
-            {
-                while (Sent.TryTake(out var message, 20000))
-                    if (message is T wanted && (match == null || match(wanted))) return wanted;
-                throw new TimeoutException("The tray program sent no " + typeof(T).Name);
-            }
-        }
-
         private static readonly string Stubs = Path.Combine(BoxOffice.Tests.Repository.Root, "stubs");
-        private readonly Service _service = new Service();
+        private readonly RecordingService _service = new RecordingService();
         private readonly Manager _manager;
         private Process _standIn;
 

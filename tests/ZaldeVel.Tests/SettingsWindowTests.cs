@@ -16,13 +16,7 @@ namespace ZaldeVel.Tests
 {
     public class SettingsWindowTests
     {
-        private class Service : IIpcMessageSender
-        {
-            public readonly List<IpcMessage> Sent = new List<IpcMessage>();
-            public void Send(IpcMessage message) => Sent.Add(message);
-        }
-
-        private readonly Service _service = new Service();
+        private readonly RecordingService _service = new RecordingService();
         private readonly List<string> _messages = new List<string>();
         private readonly LocalAppUserSettings _settings = new LocalAppUserSettings
         {
@@ -72,7 +66,7 @@ namespace ZaldeVel.Tests
                     AppConstants.PrinterRequired, string.Format(AppConstants.PrinterAvailableAs, "Box office"),
                     AppConstants.SelectPrinter, AppConstants.PrinterRequiredToEdit, AppConstants.PrinterRequiredToRemove
                 }, _messages);
-                Assert.Equal("PDF", ((TestPrintMessage)_service.Sent.Single()).Printer.OsPrinterName);
+                Assert.Equal("PDF", ((TestPrintMessage)_service.Sent.ToArray().Single()).Printer.OsPrinterName);
                 Assert.Equal(new[] { "BoxOfficePDF" }, _settings.SellaroPrinters.Select(p => p.OsPrinterName));
             }
         }
@@ -101,8 +95,8 @@ namespace ZaldeVel.Tests
                     AppConstants.SelectCashDrawer, string.Format(AppConstants.CashDrawerAvailableAs, ""),
                     AppConstants.CashDrawRequiredToEdit, AppConstants.CashDrawRequiredToTest
                 }, _messages);
-                Assert.Equal(3, ((TestOpenCashDrawMessage)_service.Sent[0]).SellaroCashDrawer.ID);
-                var saved = ((SaveLocalConfigMessage)_service.Sent[1]).UserSettings;
+                Assert.Equal(3, ((TestOpenCashDrawMessage)_service.Sent.ToArray()[0]).SellaroCashDrawer.ID);
+                var saved = ((SaveLocalConfigMessage)_service.Sent.ToArray()[1]).UserSettings;
                 Assert.Equal(ChipAndPinProvider.Element, saved.ChipAndPinProvider);
                 Assert.Equal(new byte[] { 3 }, saved.SellaroCashDrawers.Select(c => c.ID));
                 Assert.Equal(new Uri("http://proxy.local:3128"), saved.WebProxy.Address);
