@@ -18,11 +18,17 @@ namespace ZaldeVel
         private readonly NumericUpDown translateXBox = new NumericUpDown { Minimum = -1000, Maximum = 1000, DecimalPlaces = 1 };
         private readonly NumericUpDown translateYBox = new NumericUpDown { Minimum = -1000, Maximum = 1000, DecimalPlaces = 1 };
         private readonly SellaroPrinter _printer;
+        /// <summary>
+        /// The resolutions that FGL printers print at, each under one name (SellaroPrinterDpi also
+        /// has older names for two of them).
+        /// </summary>
+        private static readonly string[] FglResolutions =
+            { nameof(SellaroPrinterDpi.x203), nameof(SellaroPrinterDpi.x304), nameof(SellaroPrinterDpi.x600) };
 
         public EditPrinter(SellaroPrinter printer)
         {
             _printer = printer;
-            fglDpiBox.Items.AddRange(Array.ConvertAll(Enum.GetNames(typeof(SellaroPrinterDpi)), n => (object)n));
+            fglDpiBox.Items.AddRange(FglResolutions);
             FormLayout.AddField(this, "System printer:", systemPrinterBox, 19);
             FormLayout.AddField(this, "Sellaro printer name:", sellaroPrinterNameBox, 51);
             FormLayout.AddField(this, "", printUsingFglBox, 83);
@@ -35,7 +41,7 @@ namespace ZaldeVel
             systemPrinterBox.Text = printer.OsPrinterName;
             sellaroPrinterNameBox.Text = printer.SellaroPrinterName ?? string.Empty;
             printUsingFglBox.Checked = printer.PrintUsingFgl;
-            fglDpiBox.SelectedItem = printer.FglDpi.ToString();
+            fglDpiBox.SelectedItem = Array.Find(FglResolutions, name => Enum.Parse(typeof(SellaroPrinterDpi), name).Equals(printer.FglDpi));
             printReversedBox.Checked = printer.PrintReversed;
             translateXBox.Value = (decimal)printer.TranslateX;
             translateYBox.Value = (decimal)printer.TranslateY;

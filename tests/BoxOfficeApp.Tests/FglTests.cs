@@ -37,15 +37,15 @@ namespace BoxOfficeApp.Tests
         }
 
         [Fact]
-        public void Code39AndInterleavedBarcodesAreFramedAndTurned()
+        public void Code39AndCode128BarcodesAreFramedTurnedAndWidenedForTheResolution()
         {
             // 10 mm high is 15 units of 8 dots, less 4 for the label; turned a quarter, the bars
-            // move along by their height.
-            Assert.StartsWith("<RC360,60><NR><nP11><BI>*12345*", Render(Barcode(BarcodeType.Code39, 0)));
-            Assert.StartsWith("<RC360,180><RL><nL11><BI>*12345*", Render(Barcode(BarcodeType.Code39, 90)));
-            Assert.StartsWith("<RC360,60><RU><nP11><BI>*12345*", Render(Barcode(BarcodeType.Code39, 180)));
-            Assert.StartsWith("<RC360,-60><RR><nL11><BI>*12345*", Render(Barcode(BarcodeType.Code39, 270)));
-            Assert.StartsWith("<RC360,60><NR><oP11><BI>^12345^", Render(Barcode(BarcodeType.Interleaved2Of5, 0)));
+            // move along by their height. At x304 the bars are twice as wide.
+            Assert.StartsWith("<RC360,60><NR><nP11><BI><X2>*12345*", Render(Barcode(BarcodeType.Code39, 0)));
+            Assert.StartsWith("<RC360,180><RL><nL11><BI><X2>*12345*", Render(Barcode(BarcodeType.Code39, 90)));
+            Assert.StartsWith("<RC360,60><RU><nP11><BI><X2>*12345*", Render(Barcode(BarcodeType.Code39, 180)));
+            Assert.StartsWith("<RC360,-60><RR><nL11><BI><X2>*12345*", Render(Barcode(BarcodeType.Code39, 270)));
+            Assert.StartsWith("<RC360,60><NR><oP11><BI><X2>^12345^", Render(Barcode(BarcodeType.Code128, 0)));
             Assert.Throws<NotImplementedException>(() => Render(Barcode(BarcodeType.QRCode, 0)));
         }
 

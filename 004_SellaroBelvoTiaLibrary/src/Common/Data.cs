@@ -29,8 +29,11 @@ namespace BelvoTia.Common.Data
         x203,
         x304,
         x600,
-        _300,
-        _600,
+        /// <summary>
+        /// Older names of x304 and x600.
+        /// </summary>
+        _300 = x304,
+        _600 = x600,
         _1200
     }
 

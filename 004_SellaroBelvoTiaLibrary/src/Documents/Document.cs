@@ -57,8 +57,11 @@ namespace Sellaro.Documents
     {
         Code39,
         Code128,
-        Interleaved2Of5,
-        QRCode
+        /// <summary>
+        /// The FGL printer's name for Code128: one barcode under two names.
+        /// </summary>
+        Interleaved2Of5 = Code128,
+        QRCode = 3
     }
 
     public class Position
