@@ -25,6 +25,7 @@ namespace WeltaZo
 
         public WeltaZo()
         {
+            InitializeComponent();
             _logger = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
             log4net.Config.XmlConfigurator.Configure();
             _logger.Info($@"Starting {AppName} Service ...");

@@ -11,6 +11,7 @@ namespace WeltaZo.Tests
         private class Service : WeltaZo
         {
             public void Start(params string[] args) => OnStart(args);
+            public bool PowerEvent(System.ServiceProcess.PowerBroadcastStatus status) => OnPowerEvent(status);
         }
 
         private static Process WaitForApp(WeltaZo service, Func<Process, bool> wanted)
@@ -63,6 +64,12 @@ namespace WeltaZo.Tests
             Assert.Contains("OnStart(--debug)", lines);
             Assert.Contains("GetOrStartAppProcess()", lines);
             Assert.Contains("StopApp()", lines);
+        }
+
+        [Fact]
+        public void AnUnknownPowerEventIsLoggedAndThrown()
+        {
+            Assert.Throws<ArgumentOutOfRangeException>(() => new Service().PowerEvent((System.ServiceProcess.PowerBroadcastStatus)99));
         }
     }
 }
