@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Sellaro.BelvoTia.Library.GuiToServiceMessages;
 using Sellaro.BelvoTia.Library.ServiceToGuiMessages;
@@ -34,6 +35,23 @@ namespace BoxOfficeApp.Tests
                 var pings = Enumerable.Range(0, 2).Select(i => _cloud.WaitFor("ping", since.AddSeconds(i * 1.5), p => p["connectionId"] != null)).ToList();
                 Assert.All(pings, p => Assert.Equal("1.0.0.0", (string)p["version"]));
                 Assert.Contains("\"EncryptedSecret\"", File.ReadAllText(till.ConfigFile));
+            }
+        }
+
+        private static object Field(object owner, string name) =>
+            owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+
+        [Fact]
+        public void AStoppedAppDoesNotGoOnReportingThatItIsStuck()
+        {
+            using (var till = new Till())
+            {
+                till.Register();
+
+                till.App.Sellaro.Stop();
+
+                var failureLogTimer = (System.Timers.Timer)Field(Field(till.App.Sellaro, "_appSignalRClient"), "_failureLogTimer");
+                Assert.False(failureLogTimer.Enabled);
             }
         }
 

@@ -287,7 +287,8 @@ namespace BelvoTia.SignalR
             if (_connectionWrapper != null)
             {
                 // Each call to the On... methods makes a new delegate instance, so these removals
-                // do not match the handlers that were added.
+                // do not match the handlers that were added, and OnReconnecting() starts the
+                // failure timer again: it is stopped below.
                 _connectionWrapper.OnReceiveMessage -= OnReceivedMessage();
                 _connectionWrapper.OnClosed -= OnConnectionClosed();
                 _connectionWrapper.OnReconnected -= OnReconnected();
@@ -295,6 +296,7 @@ namespace BelvoTia.SignalR
                 _connectionWrapper?.Close();
             }
 
+            _failureLogTimer.Stop();
             _scheduler.IntervalElapsed -= OnIntervalElapsed;
             _scheduler.Stop();
             _started = false;
