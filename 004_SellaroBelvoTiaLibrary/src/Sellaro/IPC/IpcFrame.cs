@@ -2,56 +2,8 @@ using System;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 
-namespace Sellaro.IPC.Messages
-{
-    /// <summary>
-    /// Base of everything sent between BoxOfficeApp and the tray programs; subclasses must be
-    /// serializable.
-    /// </summary>
-    [Serializable]
-    public abstract class IpcMessage
-    {
-        /// <summary>
-        /// The name of the sender, stamped by the sending side.
-        /// </summary>
-        public string From { get; set; }
-    }
-}
-
 namespace Sellaro.IPC
 {
-    public interface IIpcMessageSender
-    {
-        void Send(Messages.IpcMessage message);
-    }
-
-    public class IpcMessageEventArgs : EventArgs
-    {
-        public IpcMessageEventArgs(Messages.IpcMessage message)
-        {
-            Message = message;
-        }
-
-        public Messages.IpcMessage Message { get; }
-    }
-
-    public class IpcConnectedChangedEventArgs : EventArgs
-    {
-        public IpcConnectedChangedEventArgs(bool connected)
-        {
-            Connected = connected;
-        }
-
-        public bool Connected { get; }
-    }
-
-    public class IpcException : Exception
-    {
-        public IpcException(string message, Exception innerException = null) : base(message, innerException)
-        {
-        }
-    }
-
     /// <summary>
     /// The wire format on a pipe: each object is BinaryFormatter-serialised and sent after its
     /// length as four bytes.

@@ -1,0 +1,9 @@
+namespace BelvoTia.Common.Data.CashDrawers
+{
+    public enum CashDrawerStatus
+    {
+        NoDrawer,
+        Open,
+        Closed
+    }
+}

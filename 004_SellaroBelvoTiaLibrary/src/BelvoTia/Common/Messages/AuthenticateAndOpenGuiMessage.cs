@@ -1,0 +1,6 @@
+namespace BelvoTia.Common.Messages
+{
+    public class AuthenticateAndOpenGuiMessage : ServiceToSellaroMessage
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Sellaro.BelvoTia.Payments
+{
+    public enum TransactionType
+    {
+        Payment
+    }
+}

@@ -1,0 +1,9 @@
+namespace Sellaro.Common.ChipAndPin
+{
+    public enum ChipAndPinProvider
+    {
+        YesPay,
+        Integral,
+        Element
+    }
+}

@@ -1,0 +1,12 @@
+namespace Sellaro.Common.ChipAndPin
+{
+    public enum ChipAndPinResponseStatus
+    {
+        Success,
+        Ok,
+        Error,
+        ServiceError,
+        NotConfigured,
+        DeviceCommunicationError
+    }
+}

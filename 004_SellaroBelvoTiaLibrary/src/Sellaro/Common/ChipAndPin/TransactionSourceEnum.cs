@@ -1,0 +1,10 @@
+namespace Sellaro.Common.ChipAndPin
+{
+    public enum TransactionSourceEnum
+    {
+        ContactIcc,
+        ContactlessIcc,
+        Keyed,
+        Swiped
+    }
+}

@@ -1,0 +1,9 @@
+namespace Sellaro.Documents
+{
+    public interface IDocumentElementQueryVisitor<out T>
+    {
+        T Visit(TextElement element);
+        T Visit(ImageElement element);
+        T Visit(BarcodeElement element);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Sellaro.IPC
+{
+    public interface IIpcMessageSender
+    {
+        void Send(Messages.IpcMessage message);
+    }
+}
