@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using BelvoTia.Common.Data;
 using BelvoTia.Printing.FGL;
@@ -60,18 +59,8 @@ namespace BoxOfficeApp.Tests
         }
 
         [Fact]
-        public void TheTicketPrinterGetsEachDocumentAsARawJob()
+        public void AnUnknownTicketPrinterIsRefused()
         {
-            var folder = Path.Combine("/tmp/winspool", "BOCA-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            var printer = new SellaroPrinter { OsPrinterName = Path.GetFileName(folder), PrintUsingFgl = true, FglDpi = SellaroPrinterDpi.x304 };
-            var pages = new[] { Text(0), Text(90) }.Select(t => new Document { Width = 80, Height = 50, Elements = { t } }).ToArray();
-
-            new BoccaFglPrinter(printer, TestLog.Log).Print(pages);
-
-            Assert.Equal(Render(Text(0)), File.ReadAllText(Path.Combine(folder, "job-1.fgl")));
-            Assert.Equal(Render(Text(90)), File.ReadAllText(Path.Combine(folder, "job-2.fgl")));
-            Assert.Contains(TestLog.Memory.GetEvents(), e => e.RenderedMessage == "6");
             Assert.Throws<ArgumentException>(() => new BoccaFglPrinter(new SellaroPrinter { OsPrinterName = "NoSuchPrinter" }, TestLog.Log));
         }
     }

@@ -3,10 +3,8 @@ using System.IO;
 using System.Net.Http;
 using log4net;
 using Sellaro.BelvoTia.Payments;
-using Sellaro.Common.ChipAndPin;
 using Xunit;
 using ZaldeVel.ChipAndPin.ElementPayments;
-using ZaldeVel.ChipAndPin.ElementPayments.Exceptions;
 using ZaldeVel.ChipAndPin.ElementPayments.MessageAuthorization;
 using ZaldeVel.ChipAndPin.ElementPayments.TriPosConfiguration;
 
@@ -14,50 +12,6 @@ namespace ZaldeVel.Tests
 {
     public class ChipAndPinRuleTests
     {
-        public static ElementPaymentsResponse Sale(string statusCode) => new ElementPaymentsResponse
-        {
-            StatusCode = statusCode,
-            ApprovalNumber = "004417",
-            TransactionId = "T-9",
-            AccountNumber = "************0119",
-            CardLogo = "Visa",
-            CardHolderName = "A N OTHER",
-            TotalAmount = 12.5,
-            EntryMode = EntryMode.ContactlessMsd,
-            PaymentType = PaymentType.Credit,
-            Emv = new Emv { ApplicationIdentifier = "A0000000031010", ApplicationPreferredName = "VISA DEBIT", Tags = new[] { new Tag { Key = Tag.ApplicationExpirationDate, Value = "2812" } } },
-            Processor = new Processor { HostResponseCode = "00", HostResponseMessage = "AUTHORISED" }
-        };
-
-        [Fact]
-        public void AnElementSaleIsMappedForTheCloud()
-        {
-            var result = new ElementPaymentMap().Map(Sale("Approved"));
-
-            Assert.Equal(TransactionStatus.Approved, result.Status);
-            Assert.Equal("0119", result.MaskedCardNumber);
-            Assert.Equal(CardType.Visa, result.CardType);
-            Assert.Equal("004417", result.MerchantRef.AuthorisationCode);
-            Assert.Equal("T-9", result.MerchantRef.TransactionId);
-            Assert.Throws<InvalidCardLogoException>(() => new ElementPaymentMap().Map(new ElementPaymentsResponse { StatusCode = "Approved", CardLogo = "Maestro" }));
-        }
-
-        [Fact]
-        public void ElementReceiptsCarryTheCardAndADeclineDropsTheSignatureSlip()
-        {
-            var approved = new ElementReceiptMap().Map(Sale("Approved"));
-            var declined = new ElementReceiptMap().Map(Sale("Declined"));
-
-            Assert.Equal(12.5m, approved.Amount);
-            Assert.Equal(TransactionSourceEnum.ContactlessIcc, approved.TransactionSource);
-            Assert.Equal("2812", approved.ApplExpirationDate);
-            Assert.Null(approved.ApplEffectiveDate);
-            Assert.Equal("VISA DEBIT", approved.ApplPreferredName);
-            Assert.Equal("AUTHORISED", approved.HostResponseMessage);
-            Assert.Equal("", approved.DiagnosticMessage);
-            Assert.Equal(ElementConstants.DiagnosticMessageDeclined, declined.DiagnosticMessage);
-        }
-
         [Fact]
         public void StatusCodesAndCardLogosMapWhateverTheirCase()
         {

@@ -15,6 +15,8 @@ using Sellaro.IPC;
 using Sellaro.IPC.Messages;
 using Xunit;
 using ZaldeVel.ChipAndPin;
+using ZaldeVel.ChipAndPin.ElementPayments;
+using ZaldeVel.ChipAndPin.ElementPayments.Exceptions;
 
 namespace ZaldeVel.Tests
 {
@@ -171,6 +173,7 @@ namespace ZaldeVel.Tests
             Assert.Equal("Declined", (string)JObject.Parse(_service.Next<ChipAndPinResponseMessage>().TerminalResponse)["StatusCode"]);
             var declinedMerchant = _service.Next<PrintElementReceiptMessage>();
             Assert.Equal((false, TransactionSourceEnum.Keyed), (declinedMerchant.SignatureSlip, declinedMerchant.TransactionSource));
+            Assert.Throws<InvalidCardLogoException>(() => new ElementPaymentMap().Map(new ElementPaymentsResponse { StatusCode = "Approved", CardLogo = "Maestro" }));
         }
 
         [Fact]
