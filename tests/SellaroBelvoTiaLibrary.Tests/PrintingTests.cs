@@ -22,11 +22,11 @@ namespace SellaroBelvoTiaLibrary.Tests
         public void TestPrinterServicePrintsItsSamplePageOnThePrinter()
         {
             var since = DateTime.UtcNow;
-            var printer = new SellaroPrinter { OsPrinterName = PrintedPdf.Printer };
+            var printer = new SellaroPrinter { OsPrinterName = PrintedPdf.LibraryPrinter };
 
             new TestPrinterService(new PrintDocumentFactory(), new PrinterSettingsFactory(LogManager.GetLogger("test"))).Print(printer);
 
-            Assert.Contains("TEST", PrintedPdf.Read(since, "TEST"));
+            Assert.Contains("TEST", PrintedPdf.Read(since, "TEST", PrintedPdf.LibraryPrinter));
         }
 
         [Fact]

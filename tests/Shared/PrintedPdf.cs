@@ -7,19 +7,24 @@ using System.Threading;
 namespace BoxOffice.Tests
 {
     /// <summary>
-    /// Reads back what was printed on the CUPS PDF queue that .ci/run sets up; its PDFs land in
-    /// ~/PDF.
+    /// Reads back what was printed on the CUPS PDF queues that .ci/run sets up; the PDFs of Printer
+    /// land in ~/PDF, those of LibraryPrinter in ~/PDF/BoxOfficeLibraryPDF.
     /// </summary>
     public static class PrintedPdf
     {
         public const string Printer = "BoxOfficePDF";
+        /// <summary>
+        /// For the library's tests, which run beside BoxOfficeApp's.
+        /// </summary>
+        public const string LibraryPrinter = "BoxOfficeLibraryPDF";
 
         /// <summary>
-        /// The text of the first PDF printed since the given time that holds the expected text.
+        /// The text of the first PDF printed on the printer since the given time that holds the
+        /// expected text.
         /// </summary>
-        public static string Read(DateTime since, string expected)
+        public static string Read(DateTime since, string expected, string printer = Printer)
         {
-            var folder = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");
+            var folder = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF", printer == Printer ? "" : printer);
             for (var i = 0; i < 60; i++)
             {
                 Thread.Sleep(500);
