@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using Newtonsoft.Json.Linq;
 using Sellaro.BelvoTia.Library.GuiToServiceMessages;
 using Sellaro.BelvoTia.Library.ServiceToGuiMessages;
@@ -23,10 +24,16 @@ namespace BoxOfficeApp.Tests
             _cloud.Push(new JObject { ["Type"] = "ChipAndPinRequest", ["Amount"] = 12.5m, ["Callback"] = callback, ["TransactionCode"] = "T-1", ["Printer"] = Guid.NewGuid() }.ToString());
         }
 
-        private JObject[] Responses(Guid callback, DateTime since)
+        /// <summary>
+        /// The statuses the cloud has for that callback, once one is the awaited status and a moment
+        /// for any later one has passed.
+        /// </summary>
+        private ChipAndPinResponseStatus[] Responses(Guid callback, DateTime since, ChipAndPinResponseStatus awaited)
         {
-            _cloud.WaitFor("ChipAndPinResponseMessage", since, r => (Guid)r["Callback"] == callback && (int)r["Status"] == (int)ChipAndPinResponseStatus.Success);
-            return _cloud.Received("ChipAndPinResponseMessage").Select(r => JObject.Parse((string)r["body"])).Where(r => (Guid)r["Callback"] == callback).ToArray();
+            _cloud.WaitFor("ChipAndPinResponseMessage", since, r => (Guid)r["Callback"] == callback && (int)r["Status"] == (int)awaited);
+            Thread.Sleep(1000);
+            return _cloud.Received("ChipAndPinResponseMessage").Select(r => JObject.Parse((string)r["body"])).Where(r => (Guid)r["Callback"] == callback)
+                .Select(r => (ChipAndPinResponseStatus)(int)r["Status"]).ToArray();
         }
 
         [Fact]
@@ -40,8 +47,7 @@ namespace BoxOfficeApp.Tests
 
                 PushRequest(callback);
 
-                var statuses = Responses(callback, since).Select(r => (ChipAndPinResponseStatus)(int)r["Status"]).ToArray();
-                Assert.Equal(new[] { ChipAndPinResponseStatus.NotConfigured, ChipAndPinResponseStatus.Success }, statuses);
+                Assert.Equal(new[] { ChipAndPinResponseStatus.NotConfigured }, Responses(callback, since, ChipAndPinResponseStatus.NotConfigured));
             }
         }
 
@@ -65,7 +71,7 @@ namespace BoxOfficeApp.Tests
                 Assert.Equal(1250, payment.Amount.TinyValue);
                 Assert.Equal(ChipAndPinProvider.YesPay, payment.ChipAndPinProvider);
                 Assert.Equal(10500, payment.YesPayTerminalPort);
-                Assert.Equal(new[] { ChipAndPinResponseStatus.Success }, Responses(callback, since).Select(r => (ChipAndPinResponseStatus)(int)r["Status"]).ToArray());
+                Assert.Equal(new[] { ChipAndPinResponseStatus.Success }, Responses(callback, since, ChipAndPinResponseStatus.Success));
             }
         }
 

@@ -81,6 +81,8 @@ namespace BelvoTia.MessagesHandlers
                         ElementMerchantName = _config.UserSettings.ElementMerchantName,
                         ElementMerchantAddress = _config.UserSettings.ElementMerchantAddress
                     });
+                    // Release receipt immediately to release boxoffice onscreen.
+                    _sellaro.Send(new ChipAndPinResponseMessage(message.Callback, ChipAndPinResponseStatus.Success));
                 }
                 catch (IpcException e)
                 {
@@ -89,8 +91,6 @@ namespace BelvoTia.MessagesHandlers
                     _sellaro.Send(new ChipAndPinResponseMessage(message.Callback, ChipAndPinResponseStatus.DeviceCommunicationError));
                 }
             }
-            // Release receipt immediately to release boxoffice onscreen.
-            _sellaro.Send(new ChipAndPinResponseMessage(message.Callback, ChipAndPinResponseStatus.Success));
         }
     }
 }
