@@ -30,29 +30,42 @@ namespace BelvoTia.MessagesHandlers
             // does not keep the process alive.
             new Thread(() =>
             {
-                IEnumerable<string> logFiles = Directory.EnumerateFiles(LogsFolder, "BoxOfficeApp*.log");
-
-                foreach (string logFile in logFiles)
+                try
                 {
-                    try
+                    IEnumerable<string> logFiles = Directory.EnumerateFiles(LogsFolder, "BoxOfficeApp*.log");
+
+                    foreach (string logFile in logFiles)
                     {
-                        // An exception other than IOException ends the loop, and the files after
-                        // it are not sent.
-                        SendLogFile(logFile);
+                        try
+                        {
+                            // An exception other than IOException ends the loop, and the files after
+                            // it are not sent.
+                            SendLogFile(logFile);
+                        }
+                        catch(IOException)
+                        {
+                            // The utility log file can't be shared for read, create a temp file copy
+                            // and send from there
+                            var tempFile = Path.GetTempFileName();
+                            try
+                            {
+                                // The copy overwrites the empty temp file that GetTempFileName has
+                                // just created.
+                                File.Copy(logFile, tempFile, true);
+                                // The original path is passed so the upload keeps the real file name
+                                // and last write time, not the temp file's.
+                                SendLogFile(tempFile, logFile);
+                            }
+                            finally
+                            {
+                                File.Delete(tempFile);
+                            }
+                        }
                     }
-                    catch(IOException)
-                    {
-                        // The utility log file can't be shared for read, create a temp file copy
-                        // and send from there
-                        var tempFile = Path.GetTempFileName();
-                        // The copy overwrites the empty temp file that GetTempFileName has just
-                        // created.
-                        File.Copy(logFile, tempFile, true);
-                        // The original path is passed so the upload keeps the real file name and
-                        // last write time, not the temp file's.
-                        SendLogFile(tempFile, logFile);
-                        File.Delete(tempFile);
-                    }
+                }
+                catch (Exception)
+                {
+                    // A failed upload ends this request only: on this thread it would end the app.
                 }
             })
             {
