@@ -119,7 +119,11 @@ namespace BelvoTia.Printing.FGL
                 _pPrinterInfo = Marshal.AllocHGlobal(cbNeeded);
                 _log.DebugFormat("alloc page size of {0} bytes to _pPrinterInfo {1}.", cbNeeded, _pPrinterInfo);
                 var cbNeeded1 = 0;
-                GetPrinter(_hPrinter, Level, _pPrinterInfo, cbNeeded, out cbNeeded1);
+                if (!GetPrinter(_hPrinter, Level, _pPrinterInfo, cbNeeded, out cbNeeded1))
+                {
+                    // The sizing call failed for another reason than the empty buffer.
+                    throw new ArgumentException("Failed initialization of PrinterInfo: Call to GetPrinter failed. Is hPrinter a valid handle?");
+                }
                 // The same buffer fills two managed copies: one to edit and one to restore later.
                 Marshal.PtrToStructure(_pPrinterInfo, _printerInfo2);
                 Marshal.PtrToStructure(_pPrinterInfo, _originalPrinterInfo2);
@@ -140,7 +144,11 @@ namespace BelvoTia.Printing.FGL
             // The struct is written back into the original buffer, which is sized for the level 2
             // data.
             Marshal.StructureToPtr(info, _pPrinterInfo, false);
-            if (!SetPrinter(_hPrinter, Level, _pPrinterInfo, 0)) //Command 0 implies job should not be paused, deleted or restarted.
+            var set = SetPrinter(_hPrinter, Level, _pPrinterInfo, 0); //Command 0 implies job should not be paused, deleted or restarted.
+            // Frees the strings that StructureToPtr allocated; the buffer is not read again before
+            // the next write.
+            Marshal.DestroyStructure(_pPrinterInfo, typeof(PRINTER_INFO_2));
+            if (!set)
             {
                 var exception = new Win32Exception(Marshal.GetLastWin32Error());
                 _log.Error("Cannot modify printer information: {0}", exception);
