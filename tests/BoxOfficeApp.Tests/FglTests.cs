@@ -53,9 +53,9 @@ namespace BoxOfficeApp.Tests
         {
             var reversed = new SellaroPrinter { FglDpi = SellaroPrinterDpi.x304, PrintReversed = true, TranslateX = 10, TranslateY = 20 };
 
-            // The page turns about its far corner (50 mm by 80 mm, as landscape), then moves by the
-            // offsets in the turned frame: (196.85 - 10 - 39.37) and (314.96 - 20 - 78.74) units.
-            Assert.StartsWith("<RC659,450><RU><RTF4,12>", Render(Text(0), reversed));
+            // The page turns about its far corner (80 mm by 50 mm), then moves by the offsets in
+            // the turned frame: (314.96 - 10 - 39.37) and (196.85 - 20 - 78.74) units.
+            Assert.StartsWith("<RC299,810><RU><RTF4,12>", Render(Text(0), reversed));
         }
 
         [Fact]

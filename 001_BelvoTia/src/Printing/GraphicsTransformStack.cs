@@ -69,12 +69,14 @@ namespace BelvoTia.Printing
         public void Apply(Document document, SellaroPrinter printer)
         {
             // Reversal moves the origin to the far corner and turns 180°, flipping the page in
-            // place.
+            // place. A landscape page is already turned a quarter by ApplyOrientation, so its far
+            // corner lies at (height, width).
             if (printer.PrintReversed)
             {
+                var landscape = document.Orientation == DocumentOrientation.Landscape90Degrees;
                 Graphics.TranslateTransform(
-                    (float)(document.Height * _millimeterToBaseUnit),
-                    (float)(document.Width * _millimeterToBaseUnit));
+                    (float)((landscape ? document.Height : document.Width) * _millimeterToBaseUnit),
+                    (float)((landscape ? document.Width : document.Height) * _millimeterToBaseUnit));
                 Graphics.RotateTransform(180);
             }
             // Printer offsets are applied unconverted, in the Graphics base unit, after any

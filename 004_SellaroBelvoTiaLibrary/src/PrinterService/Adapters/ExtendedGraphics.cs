@@ -132,9 +132,10 @@ namespace Sellaro.BelvoTia.Library.PrinterService.Adapters
         {
             if (printer.PrintReversed)
             {
-                // Height is used for x and width for y here, which matches a page that is already
-                // in landscape; keep this in step with ApplyOrientation.
-                Graphics.TranslateTransform((float)(document.Height * _millimeterToBaseUnit), (float)(document.Width * _millimeterToBaseUnit));
+                // A landscape page is already turned a quarter by ApplyOrientation, so its far
+                // corner lies at (height, width); keep this in step with ApplyOrientation.
+                var landscape = document.Orientation == Sellaro.Documents.DocumentOrientation.Landscape90Degrees;
+                Graphics.TranslateTransform((float)((landscape ? document.Height : document.Width) * _millimeterToBaseUnit), (float)((landscape ? document.Width : document.Height) * _millimeterToBaseUnit));
                 Graphics.RotateTransform(180);
             }
 
