@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using BelvoTia.Common.Data;
 using BelvoTia.Printing.FGL;
@@ -56,6 +57,19 @@ namespace BoxOfficeApp.Tests
             // The page turns about its far corner (80 mm by 50 mm), then moves by the offsets in
             // the turned frame: (314.96 - 10 - 39.37) and (196.85 - 20 - 78.74) units.
             Assert.StartsWith("<RC299,810><RU><RTF4,12>", Render(Text(0), reversed));
+        }
+
+        [Fact]
+        public void ADriverThatHasPrintedClosesWithItsStatusRequest()
+        {
+            var folder = Path.Combine("/tmp/winspool", "BOCA-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            var driver = new WindowsDriver(Path.GetFileName(folder), "document", TestLog.Log);
+            driver.PrintPage("<RC10,10>TICKET<p>");
+
+            driver.Dispose();
+
+            Assert.Equal("<S1>", File.ReadAllText(Path.Combine(folder, "job-2.fgl")));
         }
 
         [Fact]

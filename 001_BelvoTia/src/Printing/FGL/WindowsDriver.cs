@@ -143,8 +143,9 @@ namespace BelvoTia.Printing.FGL
             if (_pWritePrinterHandle != IntPtr.Zero)
             {
                 _log.Debug("Sending <S1> to printer to generate a one byte XOn response.");
-                // <S1> is written before the document is closed, so the printer sends back its
-                // one-byte XOn status.
+                // Each print ends its own document, so <S1> goes in a document of its own, and the
+                // printer sends back its one-byte XOn status.
+                StartDocPrinter(_pWritePrinterHandle, 1, _docInfo);
                 WritePrinter("<S1>");
                 EndDocPrinter(_pWritePrinterHandle);
                 ClosePrinter(_pWritePrinterHandle);
@@ -253,7 +254,7 @@ namespace BelvoTia.Printing.FGL
                 throw new Exception("Trying to print without write access to the printer.");
             }
 
-            var result = false;
+            var result = true;
             var pCommand = IntPtr.Zero;
 
             try
@@ -272,8 +273,12 @@ namespace BelvoTia.Printing.FGL
                     {
                         int dwWritten;
 
-                        result = WritePrinter(_pWritePrinterHandle, pCommand, s.Length, out dwWritten);
+                        result &= WritePrinter(_pWritePrinterHandle, pCommand, s.Length, out dwWritten);
                         EndPagePrinter(_pWritePrinterHandle);
+                    }
+                    else
+                    {
+                        result = false;
                     }
                 }
                 EndDocPrinter(_pWritePrinterHandle);
@@ -284,7 +289,7 @@ namespace BelvoTia.Printing.FGL
                 Marshal.FreeCoTaskMem(pCommand);
             }
 
-            // Only the last page's write result is checked, and an empty sequence always throws.
+            // The call fails if any page could not be started or written.
             if (!result)
             {
                 throw new WindowsDriverException("Failed to write '" + str + "' to printer");
@@ -400,6 +405,8 @@ namespace BelvoTia.Printing.FGL
             finally
             {
                 _log.DebugFormat("free pDefaults {0}", pDefaults);
+                // Frees the pDataType string that StructureToPtr allocated.
+                if (pDefaults != IntPtr.Zero) Marshal.DestroyStructure(pDefaults, typeof(PrinterDefaults));
                 Marshal.FreeCoTaskMem(pDefaults);
             }
         }
