@@ -53,6 +53,25 @@ namespace BoxOfficeApp.Tests
         }
 
         [Fact]
+        public void APrintThatFailsDoesNotHoldUpThePrintsAfterIt()
+        {
+            var since = DateTime.UtcNow;
+            var notAnImage = JObject.FromObject(new
+            {
+                Width = 80,
+                Height = 50,
+                Elements = new[] { new { Type = "Image", ImageData = new byte[] { 1, 2, 3, 4 }, Width = 10, Height = 10, Position = new { X = 5, Y = 5 } } }
+            });
+            using (RegisteredTillWithPrinter())
+            {
+                _cloud.Push(new JObject { ["Type"] = "Print", ["BatchId"] = Guid.NewGuid(), ["PrinterId"] = _printer.PrinterId, ["LastInBatch"] = true, ["Documents"] = new JArray(notAnImage) }.ToString());
+                _cloud.Push(new JObject { ["Type"] = "Print", ["BatchId"] = Guid.NewGuid(), ["PrinterId"] = _printer.PrinterId, ["LastInBatch"] = true, ["Documents"] = new JArray(Page("AFTER THE FAILED PRINT")) }.ToString());
+
+                PrintedPdf.Read(since, "AFTER THE FAILED PRINT");
+            }
+        }
+
+        [Fact]
         public void AMultiPagePrintFromTheCloudIsOneDocumentOfItsPages()
         {
             var since = DateTime.UtcNow;

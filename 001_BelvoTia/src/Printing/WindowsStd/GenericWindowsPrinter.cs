@@ -79,7 +79,7 @@ namespace BelvoTia.Printing.WindowsStd
 
                     // AutoReset handle signalled from PrintPage; Print waits on it so the page is
                     // known to be drawn before the document is disposed.
-                    var printed = new EventWaitHandle(false, EventResetMode.AutoReset);
+                    using var printed = new EventWaitHandle(false, EventResetMode.AutoReset);
 
                     var localDocument = document;
                     printDocument.PrintPage += (sender, args) =>
@@ -123,6 +123,9 @@ namespace BelvoTia.Printing.WindowsStd
                         _log.Error("Printing has hung :-(");
                         Environment.Exit(-1);
                     }
+                    // A print that failed, before or while drawing its page, throws here rather
+                    // than leave the wait below without the handle ever being set.
+                    task.GetAwaiter().GetResult();
                     _log.Info("Waiting until document printed");
                     // The timeout only covers Print returning; this wait has no timeout and blocks
                     // until the PrintPage handler has set the handle.
@@ -199,9 +202,10 @@ namespace BelvoTia.Printing.WindowsStd
             public void Visit(ImageElement element)
             {
                 _transformStack.Apply(element);
-                var stream = new MemoryStream(element.ImageData);
+                using var stream = new MemoryStream(element.ImageData);
+                using var image = Image.FromStream(stream);
                 _transformStack.Graphics.DrawImage(
-                    Image.FromStream(stream), 0, 0, (float)(element.Width * MeasurementConversions.MillimetresToHundredsOfInch),
+                    image, 0, 0, (float)(element.Width * MeasurementConversions.MillimetresToHundredsOfInch),
                     (float)(element.Height * MeasurementConversions.MillimetresToHundredsOfInch));
             }
 
@@ -249,8 +253,8 @@ namespace BelvoTia.Printing.WindowsStd
                         break;
                 }
 
-                var font = new Font(fontFamily, (float)element.FontSize, fontStyle);
-                var textFormat = new StringFormat();
+                using var font = new Font(fontFamily, (float)element.FontSize, fontStyle);
+                using var textFormat = new StringFormat();
 
                 // In Render mode the text is shifted by one line height, along x for positive
                 // rotation and along y otherwise, before the element transform, and then centred
@@ -285,7 +289,7 @@ namespace BelvoTia.Printing.WindowsStd
             {
                 _transformStack.Apply(element);
 
-                var labelFont = new Font(
+                using var labelFont = new Font(
                     GetFontFamily(element.LabelFont),
                     (float)element.LabelFontSize);
                 // Label height in whole units, rounded up; both the barcode image and the label
@@ -336,7 +340,7 @@ namespace BelvoTia.Printing.WindowsStd
                 using (var ms = new MemoryStream())
                 {
                     renderer.WriteToStream(qr.Matrix, System.Drawing.Imaging.ImageFormat.Png, ms);
-                    var prBitmap = new System.Drawing.Bitmap(ms);
+                    using var prBitmap = new System.Drawing.Bitmap(ms);
                     // The scale fits the bitmap's height into the element height, less the label
                     // band when there is one; the width follows that same scale.
                     var pixelScale = (float)(element.IncludeLabel
@@ -378,7 +382,7 @@ namespace BelvoTia.Printing.WindowsStd
                 var imageHeight = element.IncludeLabel
                                      ? elementHeight - labelHeight - 0.5
                                      : elementHeight;
-                var barcodeImage = barcode.Encode(barcodeType, element.Data,
+                using var barcodeImage = barcode.Encode(barcodeType, element.Data,
                     (int)Math.Round(element.Width * dpi), 
                     (int)Math.Round(imageHeight / MeasurementConversions.MillimetresToHundredsOfInch * dpi));
                 var prevInterpolationMode = _transformStack.Graphics.InterpolationMode;
