@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using BelvoTia.Common.Data;
 using BelvoTia.Messages;
 using BelvoTia.Printing.Queuing;
@@ -141,6 +142,32 @@ namespace BoxOfficeApp.Tests
 
             Assert.Equal(new Guid?[] { first, first, second }, taken.Select(j => j.BatchId));
             Assert.Equal(new[] { false, true, true }, taken.Select(j => j.LastInBatch));
+        }
+
+        [Fact]
+        public void BatchesAddedWhileTheQueueIsTakenFromStayTogether()
+        {
+            var queue = new CustomPrintQueue(TestLog.Log);
+            const int batchesEach = 5000;
+            var producers = Enumerable.Range(0, 2).Select(p => new Thread(() =>
+            {
+                for (var i = 0; i < batchesEach; i++)
+                {
+                    var batch = Guid.NewGuid();
+                    queue.Add(new PrintMessage { BatchId = batch, LastInBatch = false }, _printer);
+                    queue.Add(new PrintMessage { BatchId = batch, LastInBatch = true }, _printer);
+                }
+            })).ToList();
+            producers.ForEach(p => p.Start());
+
+            var taking = Task.Run(() => Enumerable.Range(0, 2 * 2 * batchesEach).Select(i => queue.Take()).ToList());
+
+            Assert.True(taking.Wait(60000), "The queue stopped giving out jobs");
+            var taken = taking.Result;
+            for (var i = 0; i < taken.Count; i += 2)
+            {
+                Assert.Equal((taken[i].BatchId, false, true), (taken[i + 1].BatchId, taken[i].LastInBatch, taken[i + 1].LastInBatch));
+            }
         }
     }
 }

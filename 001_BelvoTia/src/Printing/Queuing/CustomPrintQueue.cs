@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
+using System.Threading;
 using log4net;
 using BelvoTia.Common.Data;
 using BelvoTia.Messages;
@@ -56,20 +58,25 @@ namespace BelvoTia.Printing.Queuing
                             _buffer.Add(new MultiPagePrintJob(multiMessage, printer));
                         break;
                 }
+                // Wakes the consumer waiting in TakeQueued.
+                Monitor.PulseAll(_buffer);
             }
         }
 
         /// <summary>
-        /// Intended for a single consumer thread. The check before the first Take runs without the
-        /// lock.
+        /// Intended for a single consumer thread. Each job is taken, and its batch made current,
+        /// under the lock.
         /// </summary>
         internal IPrintJob Take()
         {
             IPrintJob workItem;
+            bool idle;
+            // Add changes the buffer under the lock, so it is read under the lock too.
+            lock (_buffer) idle = CurrentJobId() == null && !_buffer.Any();
             //no active batch and nothing buffered, so just wait for the next job
-            if (CurrentJobId() == null && !_buffer.Any())
+            if (idle)
             {
-                workItem = _currentJob.Take();
+                workItem = TakeQueued(System.Threading.Timeout.Infinite);
             }
             else
             {
@@ -80,7 +87,7 @@ namespace BelvoTia.Printing.Queuing
                 }
 
                 //if we timeout waiting for new messages check the buffer again to see if we missed someone
-                if (!_currentJob.TryTake(out workItem, Timeout))
+                if ((workItem = TakeQueued((int)Timeout.TotalMilliseconds)) == null)
                 {
                     lock (_buffer)
                     {
@@ -89,13 +96,34 @@ namespace BelvoTia.Printing.Queuing
                     }
 
                     //once everything is in current, take will block
-                    workItem = _currentJob.Take();
+                    workItem = TakeQueued(System.Threading.Timeout.Infinite);
                 }
             }
 
-            // The batch stays current until a job flagged LastInBatch is taken.
-            _lastJobId = workItem.LastInBatch ? null : workItem.BatchId;
             return workItem;
+        }
+
+        /// <summary>
+        /// Takes the head of _currentJob, waiting up to timeoutMs (-1 for ever) for one, or null
+        /// when none came. The lock is held from the take to the batch being made current, so Add
+        /// never sees the job gone while its batch is not yet current; the wait lets Add in.
+        /// </summary>
+        private IPrintJob TakeQueued(int timeoutMs)
+        {
+            var waited = Stopwatch.StartNew();
+            lock (_buffer)
+            {
+                IPrintJob workItem;
+                while (!_currentJob.TryTake(out workItem))
+                {
+                    var left = timeoutMs < 0 ? timeoutMs : Math.Max(0, timeoutMs - (int)waited.ElapsedMilliseconds);
+                    if (!Monitor.Wait(_buffer, left) && _currentJob.Count == 0) return null;
+                }
+
+                // The batch stays current until a job flagged LastInBatch is taken.
+                _lastJobId = workItem.LastInBatch ? null : workItem.BatchId;
+                return workItem;
+            }
         }
 
         /// <summary>
