@@ -38,6 +38,15 @@ namespace BoxOfficeApp.Tests
             }
         }
 
+        [Fact]
+        public void AnEmptyConfigFileStartsTheAppUnregistered()
+        {
+            using (var till = new Till(Path.GetTempFileName()))
+            {
+                Assert.False(till.WaitFor<SellaroConnectionChanged>().IsRegistered);
+            }
+        }
+
         private static object Field(object owner, string name) =>
             owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
 

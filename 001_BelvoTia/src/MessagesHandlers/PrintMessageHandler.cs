@@ -20,7 +20,7 @@ namespace BelvoTia.MessagesHandlers
         public PrintMessageHandler(ILog log, LocalAppConfig config, CustomPrintQueue printQueue)
         {
             _log = log ?? throw new ArgumentNullException(nameof(log));
-            _config = config ?? throw new ArgumentException(nameof(config));
+            _config = config ?? throw new ArgumentNullException(nameof(config));
             _printQueue = printQueue ?? throw new ArgumentNullException(nameof(printQueue));
         }
 

@@ -59,8 +59,8 @@ namespace BelvoTia.Repositories
             try
             {
                 // Deserialising creates a new object, so the encryption service has to be attached
-                // again after reading.
-                localAppConfig = JsonConvert.DeserializeObject<LocalAppConfig>(File.ReadAllText(_configFilePath));
+                // again after reading. An empty file gives no object, and the defaults stay.
+                localAppConfig = JsonConvert.DeserializeObject<LocalAppConfig>(File.ReadAllText(_configFilePath)) ?? localAppConfig;
                 localAppConfig.Encryption = _encryption;
             }
             catch (Exception e)
