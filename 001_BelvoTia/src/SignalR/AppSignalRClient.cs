@@ -145,14 +145,13 @@ namespace BelvoTia.SignalR
         }
 
         /// <summary>
-        /// The failure timer is started here, when the handler is created and attached, and not
-        /// each time reconnecting is raised.
+        /// The failure timer is started each time reconnecting is raised.
         /// </summary>
         private EventHandler<ConnectionFailureMessageArgs> OnReconnecting()
         {
-            _failureLogTimer.Start();
             return (sender, args) =>
             {
+                _failureLogTimer.Start();
                 _log.Warn($"Connection to SignalR has been lost (exception: {args.ExceptionMessage}), reconnecting...");
                 LostConnection?.Invoke(this, EventArgs.Empty);
                 // If the app's been barred stop attempting to reconnect
@@ -282,13 +281,14 @@ namespace BelvoTia.SignalR
             {
                 Thread.Sleep(100);
             }
+            // The attempts have ended, so their token sources are done with.
+            _cancellationTokenSources.Clear();
             _ping?.ClearAuthSecret();
             
             if (_connectionWrapper != null)
             {
                 // Each call to the On... methods makes a new delegate instance, so these removals
-                // do not match the handlers that were added, and OnReconnecting() starts the
-                // failure timer again: it is stopped below.
+                // do not match the handlers that were added.
                 _connectionWrapper.OnReceiveMessage -= OnReceivedMessage();
                 _connectionWrapper.OnClosed -= OnConnectionClosed();
                 _connectionWrapper.OnReconnected -= OnReconnected();
