@@ -62,45 +62,52 @@ namespace WeltaZo
             var pollThread =
                 new Thread(() =>
                 {
-                    // Errors are logged and rethrown, so polling stops on the first failure.
-                    LogErrors(() =>
+                    // Errors are logged, and polling stops on the first failure; the exception
+                    // ends here, as on this thread it would end the whole service.
+                    try
                     {
-                        // An instance already running is adopted rather than launching a second
-                        // one.
-                        var process = GetOrStartAppProcess(args);
-                        try
+                        LogErrors(() =>
                         {
-                            while (true)
+                            // An instance already running is adopted rather than launching a second
+                            // one.
+                            var process = GetOrStartAppProcess(args);
+                            try
                             {
-                                // Cancellation is checked once per pass, so Join in StopApp may
-                                // wait up to one PollPeriod (1000 ms) plus any restart in
-                                // progress.
-                                if (ct.IsCancellationRequested) 
+                                while (true)
                                 {
-                                    _logger.Debug($@"Cancel requested");
-                                    return;
+                                    // Cancellation is checked once per pass, so Join in StopApp may
+                                    // wait up to one PollPeriod (1000 ms) plus any restart in
+                                    // progress.
+                                    if (ct.IsCancellationRequested) 
+                                    {
+                                        _logger.Debug($@"Cancel requested");
+                                        return;
+                                    }
+                                    process.Refresh();
+                                    if(process.HasExited)
+                                    {
+                                        _logger.Debug($@"App process exited");
+                                        process.Dispose();
+                                        process = GetOrStartAppProcess(args);
+                                    }
+                                    else
+                                    {
+                                        _logger.Debug($@"App process running");
+                                    }
+                                    Thread.Sleep(PollPeriod);
                                 }
-                                process.Refresh();
-                                if(process.HasExited)
-                                {
-                                    _logger.Debug($@"App process exited");
-                                    process.Dispose();
-                                    process = GetOrStartAppProcess(args);
-                                }
-                                else
-                                {
-                                    _logger.Debug($@"App process running");
-                                }
-                                Thread.Sleep(PollPeriod);
                             }
-                        }
-                        finally
-                        {
-                            // Disposes only the handle current when the loop ends; the app process
-                            // itself keeps running.
-                            process.Dispose();
-                        }
-                    });
+                            finally
+                            {
+                                // Disposes only the handle current when the loop ends; the app process
+                                // itself keeps running.
+                                process.Dispose();
+                            }
+                        });
+                    }
+                    catch (Exception)
+                    {
+                    }
                 })
                 {IsBackground = true, Name = "PollThread"};
             pollThread.Start();
@@ -147,8 +154,9 @@ namespace WeltaZo
         {
             // The process list is fetched once; the HasExited filter runs again on each
             // enumeration below.
+            var processes = Process.GetProcessesByName(AppName);
             var matchingProcesses =
-                Process.GetProcessesByName(AppName)
+                processes
                     .Where(p => !p.HasExited)
                 ;
             // More than one live instance is treated as an error and goes to the caller's
@@ -157,7 +165,10 @@ namespace WeltaZo
             {
                 throw new Exception("Help! There is more than one app process!");
             }
-            return matchingProcesses.FirstOrDefault() ?? StartedAppProcess();
+            var appProcess = matchingProcesses.FirstOrDefault();
+            // Only the process returned is handed on, so the lookup's others are disposed here.
+            foreach (var other in processes.Where(p => p != appProcess)) other.Dispose();
+            return appProcess ?? StartedAppProcess();
         }
 
         private Process StartedAppProcess()

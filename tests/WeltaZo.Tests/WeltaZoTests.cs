@@ -67,6 +67,32 @@ namespace WeltaZo.Tests
         }
 
         [Fact]
+        public void AnAppThatCannotBeStartedStopsThePollingAndNotTheService()
+        {
+            // WeltaZo as mono-service runs it, in a folder without BoxOfficeApp.exe.
+            var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            foreach (var file in new[] { "WeltaZo.exe", "WeltaZo.exe.config", "log4net.dll" })
+            {
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file), Path.Combine(folder, file));
+            }
+            var lockFile = Path.Combine(folder, "service.lock");
+            Process.Start(new ProcessStartInfo("mono-service", $"-l:{lockFile} -d:{folder} WeltaZo.exe") { UseShellExecute = false }).WaitForExit();
+            for (var i = 0; i < 50 && !File.Exists(lockFile); i++) Thread.Sleep(100);
+            var service = Process.GetProcessById(int.Parse(File.ReadAllText(lockFile).Trim()));
+            try
+            {
+                Thread.Sleep(3000);
+                Assert.False(service.HasExited);
+            }
+            finally
+            {
+                if (!service.HasExited) service.Kill();
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void AnUnknownPowerEventIsLoggedAndThrown()
         {
             Assert.Throws<ArgumentOutOfRangeException>(() => new Service().PowerEvent((System.ServiceProcess.PowerBroadcastStatus)99));
