@@ -29,7 +29,12 @@ namespace Sellaro.BelvoTia.Library.PrinterService
                 // image to fit the element, so only the aspect ratio matters.
                 GraphicsRenderer renderer = new GraphicsRenderer(new FixedCodeSize(200, QuietZoneModules.Two));
                 renderer.WriteToStream(qrCode.Matrix, ImageFormat.Png, stream);
-                return new Bitmap(stream);
+                // A bitmap read from a stream needs that stream for its whole life, so the one
+                // returned is a copy that does not.
+                using (var decoded = new Bitmap(stream))
+                {
+                    return new Bitmap(decoded);
+                }
             }
         }
 

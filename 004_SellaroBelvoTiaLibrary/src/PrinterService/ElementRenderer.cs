@@ -59,15 +59,15 @@ namespace Sellaro.BelvoTia.Library.PrinterService
 
             using (IO.MemoryStream ms = new IO.MemoryStream(element.ImageData))
             {
-                Image bitmap = Image.FromStream(ms);
+                using Image bitmap = Image.FromStream(ms);
                 _extendedGraphics.DrawImage(bitmap, 0, 0, MeasurementConversions.ToHundredthsOfInch(element.Width), MeasurementConversions.ToHundredthsOfInch(element.Height));
             }
         }
 
         private void Render(TextElement element, RotationMode rotationMode)
         {
-            Font font = MakeFont(element);
-            StringFormat format = new StringFormat();
+            using Font font = MakeFont(element);
+            using StringFormat format = new StringFormat();
 
             // On even-page rotation, the text is shifted by one line height along the axis its
             // rotation calls for, and centred on that line.
@@ -103,7 +103,7 @@ namespace Sellaro.BelvoTia.Library.PrinterService
 
         private void DrawStringForBarcodeLabel(BarcodeElement barcodeElement)
         {
-            Font font = MakeFont(barcodeElement);
+            using Font font = MakeFont(barcodeElement);
 
             // Moves down to the bottom strip of the element, where the label is drawn.
             _extendedGraphics.TranslateTransform(0, (float) GetDy(barcodeElement));
@@ -121,8 +121,9 @@ namespace Sellaro.BelvoTia.Library.PrinterService
         {
             // The label height in document units is passed on so the 1D bars are drawn shorter and
             // leave room for the label.
-            var labelHeight = barcodeElement.IncludeLabel ? (int) System.Math.Ceiling(MakeFont(barcodeElement).GetHeight()) : 0;
-            Image image = _barcodeImageRenderer.Render(barcodeElement, labelHeight);
+            using var labelFont = barcodeElement.IncludeLabel ? MakeFont(barcodeElement) : null;
+            var labelHeight = labelFont != null ? (int) System.Math.Ceiling(labelFont.GetHeight()) : 0;
+            using Image image = _barcodeImageRenderer.Render(barcodeElement, labelHeight);
 
             var interpolationMode = _extendedGraphics.InterpolationMode;
             // Nearest-neighbour scaling keeps bar and module edges sharp, so the code stays
@@ -179,7 +180,8 @@ namespace Sellaro.BelvoTia.Library.PrinterService
             }
             else
             {
-                var labelHeight = (int) System.Math.Ceiling(MakeFont(barcodeElement).GetHeight());
+                using var labelFont = MakeFont(barcodeElement);
+                var labelHeight = (int) System.Math.Ceiling(labelFont.GetHeight());
                 barcodeHeight = ToDocumentUnits(barcodeElement.Height) - labelHeight - 0.5;
             }
 
@@ -204,9 +206,12 @@ namespace Sellaro.BelvoTia.Library.PrinterService
             return new Font(fontName, (float) element.FontSize, style);
         }
 
+        /// <summary>
+        /// The label's font is the one GetDy measures: the first installed name of the list.
+        /// </summary>
         private Font MakeFont(BarcodeElement element)
         {
-            return new Font(_installedFontFamilyNamesList.Contains(element.LabelFont) ? element.LabelFont : "Arial", (float) element.LabelFontSize, FontStyle.Regular);
+            return new Font(GetFontFamily(element.LabelFont), (float) element.LabelFontSize, FontStyle.Regular);
         }
 
         /// <summary>
@@ -233,7 +238,7 @@ namespace Sellaro.BelvoTia.Library.PrinterService
         private double GetDy(BarcodeElement barcodeElement)
         {
             // LabelFont may be a comma-separated list, and the first installed name in it is used.
-            var labelFont = new Font(GetFontFamily(barcodeElement.LabelFont), (float) barcodeElement.LabelFontSize);
+            using var labelFont = new Font(GetFontFamily(barcodeElement.LabelFont), (float) barcodeElement.LabelFontSize);
             var labelHeight = (int)System.Math.Ceiling(labelFont.GetHeight());
             return barcodeElement.Height * MeasurementConversions.MillimetresToHundredsOfInch - labelHeight;
         }
