@@ -26,6 +26,7 @@ namespace ZaldeVel
         private readonly ILog _log;
         private readonly NotifyIcon _notifyIcon;
         private readonly IpcMessengerClient _service;
+        private readonly MemoryMappedFile _messages;
         private bool _exiting;
         private bool _guiIsOpen;
         private Thread _messengerStartThread;
@@ -79,7 +80,7 @@ namespace ZaldeVel
             _updateAppStatus = new AppGuiUpdateAppStatus(_notifyIcon);
             _chipAndPin = new ChipAndPin.Manager(_service, _log);
 
-            MemoryMappedFile.CreateOrOpen("Global\\BoxOfficeAppmesssages", 262144L, MemoryMappedFileAccess.ReadWrite, MemoryMappedFileOptions.DelayAllocatePages, MemoryMappedFileSecurity, HandleInheritability.Inheritable);
+            _messages = MemoryMappedFile.CreateOrOpen("Global\\BoxOfficeAppmesssages", 262144L, MemoryMappedFileAccess.ReadWrite, MemoryMappedFileOptions.DelayAllocatePages, MemoryMappedFileSecurity, HandleInheritability.Inheritable);
             StartIpcMessenger();
         }
 
@@ -157,6 +158,7 @@ namespace ZaldeVel
             _chipAndPin.Dispose();
             OnExit();
             _service.Dispose();
+            _messages.Dispose();
             GC.SuppressFinalize(this);
         }
 
@@ -257,14 +259,19 @@ namespace ZaldeVel
             get
             {
                 var mmfSecurity = new MemoryMappedFileSecurity();
-                mmfSecurity.AddAccessRule(new AccessRule<MemoryMappedFileRights>(EveryoneSid(), MemoryMappedFileRights.ReadWrite, AccessControlType.Allow));
+                mmfSecurity.AddAccessRule(new AccessRule<MemoryMappedFileRights>(OwnerRightsSid(), MemoryMappedFileRights.ReadWrite, AccessControlType.Allow));
+                mmfSecurity.AddAccessRule(new AccessRule<MemoryMappedFileRights>(new SecurityIdentifier(WellKnownSidType.LocalSystemSid, null), MemoryMappedFileRights.ReadWrite, AccessControlType.Allow));
                 return mmfSecurity;
             }
         }
 
-        private SecurityIdentifier EveryoneSid()
+        /// <summary>
+        /// OWNER RIGHTS: the user who created the region. With the service's LocalSystem, the only
+        /// ones let in; other users of the machine are not.
+        /// </summary>
+        private SecurityIdentifier OwnerRightsSid()
         {
-            return new SecurityIdentifier(WellKnownSidType.WorldSid, null);
+            return new SecurityIdentifier("S-1-3-4");
         }
     }
 }
