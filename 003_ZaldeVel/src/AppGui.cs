@@ -109,6 +109,12 @@ namespace ZaldeVel
 
         public void Visit(ErrorOccurredMessage message)
         {
+            // The settings window did not open, so Open may be clicked again.
+            if (message.ErrorMessageVisitorSource == ErrorMessageVisitorSource.OpenAppGuiMainForm)
+            {
+                _guiIsOpen = false;
+            }
+
             if (message.ErrorMessageVisitorSource == ErrorMessageVisitorSource.RegisterMe)
             {
                 switch (message.Message)
@@ -201,8 +207,8 @@ namespace ZaldeVel
                 return;
             }
 
-            _guiIsOpen = true;
             _service.Send(new OpenAppGuiMainFormMessage());
+            _guiIsOpen = true;
         }
 
         private void OnRegisterClick(object sender, EventArgs eventArgs)

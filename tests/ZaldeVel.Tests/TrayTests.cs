@@ -1,17 +1,22 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Timers;
 using System.Windows.Forms;
 using log4net;
 using Sellaro.BelvoTia.Library;
+using Sellaro.BelvoTia.Library.GuiToServiceMessages;
 using Sellaro.BelvoTia.Library.ServiceToGuiMessages;
 using Sellaro.IPC;
+using Sellaro.IPC.Messages;
 using Xunit;
 
 namespace ZaldeVel.Tests
@@ -139,6 +144,39 @@ namespace ZaldeVel.Tests
             finally
             {
                 gui.Dispose();
+            }
+        }
+
+        [Fact]
+        public void OpenCanBeClickedAgainAfterARequestThatFailed()
+        {
+            var gui = new AppGui(LogManager.GetLogger("test"));
+            var menu = ((NotifyIcon)typeof(AppGui).GetField("_notifyIcon", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gui)).ContextMenu;
+            var open = menu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "Open");
+            // BoxOfficeApp's end of the link, which is not there at first.
+            var requests = new BlockingCollection<IpcMessage>();
+            var service = new IpcMessengerServer(BelvoTiaIpc.HubIdentifier, BelvoTiaIpc.AppService, LogManager.GetLogger("test"));
+            service.MessageReceived += (sender, e) => requests.Add(e.Message);
+            try
+            {
+                Assert.Throws<IpcException>(() => open.PerformClick());
+                service.Start();
+                for (var i = 0; i < 50 && requests.Count == 0; i++)
+                {
+                    try { open.PerformClick(); } catch (IpcException) { Thread.Sleep(200); }
+                }
+                Assert.True(requests.TryTake(out var first, 5000) && first is OpenAppGuiMainFormMessage, "Open was not sent once the service was there");
+
+                // The service could not open the window: it answers with an error.
+                Windows.Answer(() => gui.Visit(new ErrorOccurredMessage(new WebException(AppConstants.Unauthorized), "OpenAppGuiMainFormMessage")));
+                open.PerformClick();
+
+                Assert.True(requests.TryTake(out var again, 5000) && again is OpenAppGuiMainFormMessage, "the second Open was not sent");
+            }
+            finally
+            {
+                gui.Dispose();
+                service.Dispose();
             }
         }
 

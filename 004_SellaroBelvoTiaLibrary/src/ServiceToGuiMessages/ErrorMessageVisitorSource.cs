@@ -6,6 +6,7 @@ namespace Sellaro.BelvoTia.Library.ServiceToGuiMessages
     public enum ErrorMessageVisitorSource
     {
         Unknown,
-        RegisterMe
+        RegisterMe,
+        OpenAppGuiMainForm
     }
 }

@@ -36,14 +36,20 @@ namespace Sellaro.BelvoTia.Library.ServiceToGuiMessages
         }
 
         /// <summary>
-        /// Any source text that contains "RegisterMe" is marked as a registration error, and
-        /// everything else is Unknown. A null source throws.
+        /// Any source text that contains "RegisterMe" is marked as a registration error, one that
+        /// contains "OpenAppGuiMainForm" as a failed request for the settings window, and everything
+        /// else is Unknown. A null source throws.
         /// </summary>
         private ErrorMessageVisitorSource ParseVisitorSourceValue(string errorMessageVisitorSourceValue)
         {
             if (errorMessageVisitorSourceValue.Contains("RegisterMe"))
             {
                 return ErrorMessageVisitorSource.RegisterMe;
+            }
+
+            if (errorMessageVisitorSourceValue.Contains("OpenAppGuiMainForm"))
+            {
+                return ErrorMessageVisitorSource.OpenAppGuiMainForm;
             }
 
             return ErrorMessageVisitorSource.Unknown;
