@@ -31,7 +31,8 @@ namespace ZaldeVel
 
                 if (timer.ElapsedMilliseconds >= _internetSpeedTolerance) return DiagnosticFailure.SlowInternet;
             }
-            catch (AggregateException diagnosticException) when (diagnosticException.InnerException is HttpRequestException)
+            // A request that times out is cancelled rather than failed.
+            catch (AggregateException diagnosticException) when (diagnosticException.InnerException is HttpRequestException || diagnosticException.InnerException is OperationCanceledException)
             {
                 return DiagnosticFailure.NoInternetAccess;
             }
@@ -44,7 +45,7 @@ namespace ZaldeVel
                 if (!healthResponse.IsSuccessStatusCode) return DiagnosticFailure.UnableToReachSellaro;
                 
             }
-            catch (AggregateException diagnosticException) when (diagnosticException.InnerException is HttpRequestException)
+            catch (AggregateException diagnosticException) when (diagnosticException.InnerException is HttpRequestException || diagnosticException.InnerException is OperationCanceledException)
             {
                 return DiagnosticFailure.UnableToReachSellaro;
             }

@@ -44,6 +44,8 @@ namespace ZaldeVel
 
         public void FailureTimeout()
         {
+            // A timeout that fires as the connection comes back is stale: no failure is awaited.
+            if (!_waitingToNotifyFailure) return;
             switch (_connectionDiagnostic.Diagnose())
             {
                 case DiagnosticFailure.NoInternetAccess:
@@ -69,7 +71,7 @@ namespace ZaldeVel
                 _waitingToNotifyFailure = false;
             }
             _lastRaisedNotification = notification;
-            NotificationEvent.Invoke(notification);
+            NotificationEvent?.Invoke(notification);
         }
     }
 }

@@ -102,6 +102,10 @@ namespace ZaldeVel.Tests
             Assert.Equal(DiagnosticFailure.UnableToReachSellaro, diagnostic.Diagnose());
             http.Send = answer(HttpStatusCode.OK, 0);
             Assert.Equal(DiagnosticFailure.Unknown, diagnostic.Diagnose());
+            http.Send = request => Task.FromException<HttpResponseMessage>(new TaskCanceledException("timed out"));
+            Assert.Equal(DiagnosticFailure.NoInternetAccess, diagnostic.Diagnose());
+            http.Send = request => request.RequestUri.Host == "www.google.com" ? answer(HttpStatusCode.OK, 0)(request) : Task.FromException<HttpResponseMessage>(new TaskCanceledException("timed out"));
+            Assert.Equal(DiagnosticFailure.UnableToReachSellaro, diagnostic.Diagnose());
             Assert.Contains("https://localhost:5444/health", asked);
         }
 
