@@ -144,6 +144,41 @@ namespace ZaldeVel.Tests
             Assert.Equal(BelvoTia.Common.ChipAndPin.ReceiptVerificationResponse.Declined, _service.Next<PrintIntegralReceiptMessage>().VerificationResponse);
         }
 
+        /// <summary>
+        /// Refuses the receipts it is given in its first second, as a service that is not there.
+        /// </summary>
+        private class ReceiptsRefusedAtFirst : IIpcMessageSender
+        {
+            public readonly RecordingService Accepted = new RecordingService();
+            public int Refused;
+            private readonly Stopwatch _since = Stopwatch.StartNew();
+
+            public void Send(IpcMessage message)
+            {
+                if (message is PrintIntegralReceiptMessage && _since.ElapsedMilliseconds < 1000)
+                {
+                    Refused++;
+                    throw new IpcException("Not connected");
+                }
+                Accepted.Send(message);
+            }
+        }
+
+        [Fact]
+        public void IntegralReceiptsThatCannotBeSentAreTriedAgainAtEachPoll()
+        {
+            var service = new ReceiptsRefusedAtFirst();
+            using (var manager = new Manager(service, LogManager.GetLogger("test")))
+            {
+                manager.Process(Payment(ChipAndPinProvider.Integral, 12.50m));
+
+                Assert.False(service.Accepted.Next<PrintIntegralReceiptMessage>().CustomerCopy);
+                Assert.True(service.Accepted.Next<PrintIntegralReceiptMessage>().CustomerCopy);
+                // One poll each 200 ms.
+                Assert.InRange(service.Refused, 1, 10);
+            }
+        }
+
         [Fact]
         public void ElementPaysThroughTriPosAndSendsBothReceipts()
         {

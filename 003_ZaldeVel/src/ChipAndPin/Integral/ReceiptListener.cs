@@ -55,12 +55,14 @@ namespace ZaldeVel.ChipAndPin.Integral
                         try
                         {
                             CheckForReceipts();
-                            Thread.Sleep(ThreadWait);
                         }
                         catch (Exception e)
                         {
                             _log.Error(e);
                         }
+                        // A failed poll waits too, so a terminal that keeps failing is not polled
+                        // without a pause.
+                        Thread.Sleep(ThreadWait);
                     }
                 }) {IsBackground = true, Name = "PollForReceipts"};
         }
@@ -103,11 +105,10 @@ namespace ZaldeVel.ChipAndPin.Integral
 
             // Sends every receipt added since the last poll. For example, with 1 already sent and
             // 3 reported, indexes 1 and 2 go out and the counter becomes 3. With no new receipts,
-            // nothing changes.
+            // nothing changes. A receipt that fails to send is tried again at the next poll.
             for (var i = _receiptCount; i < count; i++)
             {
                 _lastTransactionDateTime = _communicator.TransactiondDateTime;
-                _receiptCount = count;
                 var rawReceipt = _receiptProvider.GetReceiptText(i);
 
                 // Address lines that were never set are null and get no ", " before them. "1 High
@@ -141,6 +142,7 @@ namespace ZaldeVel.ChipAndPin.Integral
 
                 _log.Info("sending receipt messages");
                 _service.Send(message);
+                _receiptCount = i + 1;
             }
         }
 

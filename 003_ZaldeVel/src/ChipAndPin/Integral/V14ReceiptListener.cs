@@ -61,12 +61,14 @@ namespace ZaldeVel.ChipAndPin.Integral
                         try
                         {
                             CheckForReceipts();
-                            Thread.Sleep(ThreadWait);
                         }
                         catch (Exception e)
                         {
                             _log.Error(e);
                         }
+                        // A failed poll waits too, so a terminal that keeps failing is not polled
+                        // without a pause.
+                        Thread.Sleep(ThreadWait);
                     }
                 }) {IsBackground = true, Name = "PollForReceipts"};
         }
@@ -115,13 +117,12 @@ namespace ZaldeVel.ChipAndPin.Integral
 
             // Sends every receipt added since the last poll. For example, if 2 were sent and the
             // provider now reports 4, indexes 2 and 3 go out and the counter becomes 4. With no
-            // new receipts the body never runs, and the last transaction time stays unchanged.
+            // new receipts the body never runs, and the last transaction time stays unchanged. The
+            // counter passes a receipt only once it is sent, so one that fails is tried again at
+            // the next poll, and those after it are not lost.
             for (var i = _receiptCount; i < count; i++)
             {
                 _lastTransactionDateTime = _communicator.TransactiondDateTime;
-                // Setting the counter here does not shorten this pass, because the loop bounds
-                // were already read.
-                _receiptCount = count;
                 var rawReceipt = _receiptProvider.GetReceiptText(i);
 
                 // The address lines are joined with ", ", with a separator only before lines that
@@ -159,6 +160,7 @@ namespace ZaldeVel.ChipAndPin.Integral
 
                 _log.Info("sending receipt message");
                 _service.Send(message);
+                _receiptCount = i + 1;
             }
         }
 
