@@ -114,7 +114,8 @@ namespace ZaldeVel.ChipAndPin.YesPay
                         }
                         else
                         {
-                            index = 0;
+                            // A line feed that breaks the pattern may itself start it.
+                            index = char_from_server[0] == pattern[0] ? 1 : 0;
                         }
                     }
                 }

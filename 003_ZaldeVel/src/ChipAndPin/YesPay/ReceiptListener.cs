@@ -69,7 +69,6 @@ namespace ZaldeVel.ChipAndPin.YesPay
 
         private void Stop()
         {
-            _stopping = true;
             // With this false, the thread sends any partial text as a final receipt and exits once
             // no data is waiting.
             MoreReceiptsExpected = false;
@@ -78,6 +77,8 @@ namespace ZaldeVel.ChipAndPin.YesPay
                 // Allows up to 5 s for the thread to send its last receipt and exit.
                 if (!_listenForReceiptsThread.Join(5000))
                 {
+                    // Only then is the thread told to stop at once.
+                    _stopping = true;
                     try
                     {
                         // A throwaway connection to the receipt port. If it fails, the thread is
