@@ -200,6 +200,33 @@ namespace ZaldeVel.Tests
         }
 
         [Fact]
+        public void TheYesPayProgramHashFollowsItsJarFiles()
+        {
+            // The terminal program's folder, c:\yeseft, is a folder of that name in the working folder here.
+            var folder = Path.Combine(Environment.CurrentDirectory, @"c:\yeseft");
+            Directory.CreateDirectory(folder);
+            var hash = (ChipAndPin.YesPay.ProgramFileHash)Activator.CreateInstance(typeof(ChipAndPin.YesPay.ProgramFileHash), true);
+            try
+            {
+                File.WriteAllText(Path.Combine(folder, "terminal.jar"), "version 1");
+                var first = hash.GetFileHash();
+
+                File.WriteAllText(Path.Combine(folder, "terminal.jar"), "version 2");
+                File.WriteAllText(Path.Combine(folder, "receipts.jar"), "version 1");
+                for (var i = 0; i < 50 && !hash.GetFileHash().Contains("receipts.jar"); i++) Thread.Sleep(100);
+
+                Assert.Contains("terminal.jar:", first);
+                Assert.Contains("receipts.jar:", hash.GetFileHash());
+                Assert.DoesNotContain(first.Trim(), hash.GetFileHash());
+            }
+            finally
+            {
+                hash.Dispose();
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void ElementPaysThroughTriPosAndSendsBothReceipts()
         {
             var port = FreePort();

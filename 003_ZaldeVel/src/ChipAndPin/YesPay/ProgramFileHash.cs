@@ -68,7 +68,12 @@ namespace ZaldeVel.ChipAndPin.YesPay
                 if (_fileSystemWatcher == null)
                 {
                     _fileSystemWatcher = new FileSystemWatcher(@"c:\yeseft", "*.jar");
+                    // A jar changed, added, removed or replaced makes the hash stale.
                     _fileSystemWatcher.Changed += FilesChanged;
+                    _fileSystemWatcher.Created += FilesChanged;
+                    _fileSystemWatcher.Deleted += FilesChanged;
+                    _fileSystemWatcher.Renamed += FilesChanged;
+                    _fileSystemWatcher.EnableRaisingEvents = true;
                 }
 
                 _currentHash = "";
