@@ -21,29 +21,38 @@ namespace ZaldeVel.Win32
         /// </summary>
         public void Enter(System.Action action)
         {
-            var mutex = new Mutex(true, _key + Process.GetCurrentProcess().SessionId);
+            // Not owned on creation: WaitOne below takes it once, and the one ReleaseMutex gives it
+            // back.
+            using var mutex = new Mutex(false, _key + Process.GetCurrentProcess().SessionId);
             if (!mutex.WaitOne(TimeSpan.Zero, true))
             {
                 return;
             }
 
-            // Mono's named mutexes are not shared between processes, so a lock on a file named
-            // after the key keeps the one copy there.
-            var name = new string((_key + Process.GetCurrentProcess().SessionId).Select(c => char.IsLetterOrDigit(c) ? c : '_').ToArray());
-            using (var instance = new FileStream(Path.Combine(Path.GetTempPath(), name + ".lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
+            try
             {
-                try
+                // Mono's named mutexes are not shared between processes, so a lock on a file named
+                // after the key keeps the one copy there.
+                var name = new string((_key + Process.GetCurrentProcess().SessionId).Select(c => char.IsLetterOrDigit(c) ? c : '_').ToArray());
+                using (var instance = new FileStream(Path.Combine(Path.GetTempPath(), name + ".lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
                 {
-                    instance.Lock(0, 1);
-                }
-                catch (IOException)
-                {
-                    return;
-                }
+                    try
+                    {
+                        instance.Lock(0, 1);
+                    }
+                    catch (IOException)
+                    {
+                        return;
+                    }
 
-                action();
+                    action();
+                }
             }
-            mutex.ReleaseMutex();
+            finally
+            {
+                // Also when the action throws, so the next copy does not meet an abandoned mutex.
+                mutex.ReleaseMutex();
+            }
         }
     }
 }
