@@ -27,7 +27,7 @@ namespace ZaldeVel.ChipAndPin.ElementPayments
                     TransactionId = source.TransactionId
                 },
                 Status = _transactionStatusMapper.Map(source.StatusCode),
-                MaskedCardNumber = source.AccountNumber?.Substring(source.AccountNumber.Length - 4, 4),
+                MaskedCardNumber = source.AccountNumber?.Substring(System.Math.Max(0, source.AccountNumber.Length - 4)),
                 CardHolderName = source.CardHolderName,
                 CardType = _cardTypeMapper.Map(source.CardLogo),
                 StatusCode = source.StatusCode
