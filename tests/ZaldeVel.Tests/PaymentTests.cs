@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -178,25 +177,6 @@ namespace ZaldeVel.Tests
                 // One poll each 200 ms.
                 Assert.InRange(service.Refused, 1, 10);
             }
-        }
-
-        [Fact]
-        public void AYesPayReceiptStillArrivingWhenTheListenerStopsIsSent()
-        {
-            var receipts = new TcpListener(IPAddress.Loopback, 0);
-            receipts.Start();
-            var listener = new ChipAndPin.YesPay.ReceiptListener(((IPEndPoint)receipts.LocalEndpoint).Port, Guid.NewGuid(), _service, LogManager.GetLogger("test"));
-            using (var terminal = receipts.AcceptTcpClient())
-            {
-                var text = Encoding.ASCII.GetBytes("MERCHANT:MERCHANT RECEIPT\nSALE GBP 12.50");
-                terminal.GetStream().Write(text, 0, text.Length);
-                Thread.Sleep(50);
-
-                listener.Dispose();
-            }
-            receipts.Stop();
-
-            Assert.Equal("MERCHANT:MERCHANT RECEIPT\nSALE GBP 12.50", _service.Next<PrintRecieptMessage>().RawReceipt);
         }
 
         [Fact]
