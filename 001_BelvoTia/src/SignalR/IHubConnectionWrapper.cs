@@ -5,14 +5,6 @@ using Microsoft.AspNetCore.SignalR.Client;
 
 namespace BelvoTia.SignalR
 {
-    /// <summary>
-    /// Gives out wrappers around a SignalR hub connection so they can be replaced in tests.
-    /// </summary>
-    public interface IHubConnectionWrapperFactory
-    {
-        IHubConnectionWrapper Get();
-    }
-
     public interface IHubConnectionWrapper
     {
         Task StartAsync(CancellationToken token);

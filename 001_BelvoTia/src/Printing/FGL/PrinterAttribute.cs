@@ -1,23 +1,5 @@
-using System.Collections.Generic;
-using System.Runtime.ConstrainedExecution;
-using log4net;
-using Microsoft.Win32.SafeHandles;
-
 namespace BelvoTia.Printing.FGL
 {
-    /// <summary>
-    /// Creates a driver for a printer name and a print job document name.
-    /// </summary>
-    public interface IWindowsDriverFactory
-    {
-        IWindowsDriver Create(string printerName, string docName);
-    }
-    
-    public interface IWindowsDriver
-    {
-        void PrintPages(IEnumerable<string> str);
-    }
-    
     /// <summary>
     /// Bit flags that can be combined with bitwise OR; each constant is a separate single bit.
     /// </summary>
@@ -37,15 +19,5 @@ namespace BelvoTia.Printing.FGL
         internal const int EnableBidi = 0x00000800;
         internal const int RawOnly = 0x00001000;
         internal const int Published = 0x00002000;
-    }
-
-    /// <summary>
-    /// Access rights for a printer handle. All includes both Use and Administer.
-    /// </summary>
-    internal static class PrinterAccess
-    {
-        internal const int Use = 0x00000008;
-        internal const int Administer = 0x00000004;
-        internal const int All = 0x000F000C;
     }
 }

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace BelvoTia.Printing.FGL
+{
+    public interface IWindowsDriver
+    {
+        void PrintPages(IEnumerable<string> str);
+    }
+}
