@@ -55,7 +55,7 @@ namespace BelvoTia.Printing.FGL
         public string Visit(BarcodeElement element)
         {
             _transform.Apply(element);
-            var humanReadableSuffix = element.IncludeLabel ? "<BI>" : "";
+            var humanReadableSuffix = element.IncludeLabel ? Fgl.IncludeBarcodeLabel : "";
             var barcodeWidthCommand = GetBarcodeWidthCommand();
             // Barcodes at 90 or 270 degrees are shifted by their height so that the rotated bar
             // lands where the element is positioned.
@@ -96,9 +96,9 @@ namespace BelvoTia.Printing.FGL
         {
             switch(_printerDpi)
             {
-                case SellaroPrinterDpi._300:
+                case SellaroPrinterDpi.x304:
                     return "<X2>";
-                case SellaroPrinterDpi._600:
+                case SellaroPrinterDpi.x600:
                     return "<X3>";
                 case SellaroPrinterDpi._1200:
                     return "<X6>";
@@ -145,12 +145,12 @@ namespace BelvoTia.Printing.FGL
             switch(type)
             {
                 case BarcodeType.Code39:
-                    return "n";
-                case BarcodeType.Interleaved2Of5:
-                    return "o";
+                    return Fgl.BarcodeTypeCode39;
+                case BarcodeType.Code128:
+                    return Fgl.BarcodeTypeCode128;
                 default:
-                    // Only Code 39 and Interleaved 2 of 5 are supported; any other type fails the
-                    // whole render.
+                    // Only Code 39 and Code 128 are supported; any other type fails the whole
+                    // render.
                     throw new NotImplementedException("Cannot print barcodes of type " + type);
             }
         }
@@ -163,7 +163,7 @@ namespace BelvoTia.Printing.FGL
                 case BarcodeType.Code39:
                     // Code 39 data is framed in asterisks as its start and stop characters.
                     return "*" + data + "*";
-                case BarcodeType.Interleaved2Of5:
+                case BarcodeType.Code128:
                     return "^" + data + "^";
                 default:
                     throw new NotImplementedException("Cannot print barcodes of type " + type);
@@ -184,14 +184,14 @@ namespace BelvoTia.Printing.FGL
             }
 
             var typeCommand = GetBarcodeTypeCommand(element.BarcodeType);
-            var orientation = "P";
+            var orientation = Fgl.PicketFence;
 
             var cardinalRotation = SnapAngleToCompass(rotation);
             if (cardinalRotation == 90 || cardinalRotation == 270)
             {
                 // Quarter-turned barcodes use landscape orientation and upright or inverted ones
                 // use portrait.
-                orientation = "L";
+                orientation = Fgl.Ladder;
             }
 
             var prRotation = AngleToRotation(rotation);

@@ -52,8 +52,8 @@ namespace BelvoTia.Printing.FGL
 
         internal bool IsPrinterOnline
         {
-            // The printer counts as online while bit 0x400 of the attributes is clear.
-            get { return ((_printerInfo2.Attributes & 0x400) == 0); }
+            // The printer counts as online while it is not set to work offline.
+            get { return ((_printerInfo2.Attributes & PrinterAttribute.WorkOffline) == 0); }
         }
 
         internal string PortName

@@ -16,10 +16,6 @@ namespace BelvoTia.Printing.FGL
     /// </summary>
     public class WindowsDriver : IDisposable, IWindowsDriver
     {
-        private const int PRINTER_ALL_ACCESS = 0xF000C;
-        private const int PRINTER_ACCESS_REMOTE = 8;
-        private const int PRINTER_ATTRIBUTE_DIRECT = 0x2;
-
         [DllImport("winspool.Drv", EntryPoint = "ClosePrinter", SetLastError = true, ExactSpelling = true, CallingConvention = CallingConvention.StdCall)]
         [return: MarshalAs(UnmanagedType.I1)]
         private static extern bool ClosePrinter(IntPtr hPrinter);
@@ -82,7 +78,7 @@ namespace BelvoTia.Printing.FGL
         /// Only remote printers get this access value, so it marks the printer as a network
         /// printer.
         /// </summary>
-        private bool NetworkPrinter => _portAccess == PRINTER_ACCESS_REMOTE;
+        private bool NetworkPrinter => _portAccess == PrinterAccess.Use;
 
 
         /// <summary>
@@ -146,7 +142,7 @@ namespace BelvoTia.Printing.FGL
                 // Each print ends its own document, so <S1> goes in a document of its own, and the
                 // printer sends back its one-byte XOn status.
                 StartDocPrinter(_pWritePrinterHandle, 1, _docInfo);
-                WritePrinter("<S1>");
+                WritePrinter(Fgl.StatusRequest);
                 EndDocPrinter(_pWritePrinterHandle);
                 ClosePrinter(_pWritePrinterHandle);
                 _pWritePrinterHandle = IntPtr.Zero;
@@ -364,7 +360,7 @@ namespace BelvoTia.Printing.FGL
                 {
                     pDataType = "RAW",
                     pDevMode = IntPtr.Zero,
-                    DesiredAccess = PRINTER_ALL_ACCESS,
+                    DesiredAccess = PrinterAccess.All,
                 };
 
                 pDefaults = Marshal.AllocCoTaskMem(Marshal.SizeOf(defaults));
@@ -382,12 +378,12 @@ namespace BelvoTia.Printing.FGL
                 {
                     _log.Debug("Configuring local printer.");
                     _portName = _printerInfo.PortName + ", Port";
-                    _portAccess = PRINTER_ALL_ACCESS;
+                    _portAccess = PrinterAccess.All;
 
                     // Direct printing sends data to the port without spooling.
-                    if ((_printerInfo.Attributes & PRINTER_ATTRIBUTE_DIRECT) == 0)
+                    if ((_printerInfo.Attributes & PrinterAttribute.Direct) == 0)
                     {
-                        _printerInfo.Attributes |= PRINTER_ATTRIBUTE_DIRECT;
+                        _printerInfo.Attributes |= PrinterAttribute.Direct;
                     }
                     _log.DebugFormat("Local printer configuration: {0}, {1}", _portName, _portAccess);
                 }
@@ -395,12 +391,12 @@ namespace BelvoTia.Printing.FGL
                 {
                     // The remote port is addressed as server, backslash, port.
                     _portName = _printerInfo.ServerName + "\\" + _printerInfo.PortName + ", Port";
-                    _portAccess = PRINTER_ACCESS_REMOTE;
+                    _portAccess = PrinterAccess.Use;
                     _log.DebugFormat("Remote printer configuration: {0}, {1}", _portName, _portAccess);
                 }
                 // A read channel is opened on the port only for local, online printers. A failure
                 // here leaves reads disabled and does not throw.
-                HasReadAccess = _printerInfo.IsPrinterOnline && (_portAccess == PRINTER_ALL_ACCESS) && OpenPrinter(_portName.Normalize(), ref _pReadPrinterHandle, pDefaults);
+                HasReadAccess = _printerInfo.IsPrinterOnline && (_portAccess == PrinterAccess.All) && OpenPrinter(_portName.Normalize(), ref _pReadPrinterHandle, pDefaults);
             }
             finally
             {
