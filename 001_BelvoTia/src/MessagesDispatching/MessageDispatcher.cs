@@ -57,8 +57,8 @@ namespace BelvoTia.MessagesDispatching
                         SendToHandler(cashDrawerMessage);
                         break;
                     case "ChipAndPinRequest":
-                        var merchantMessage = JsonConvert.DeserializeObject<ChipAndPinRequestMessage>(parsableMessage);
-                        SendToHandler(merchantMessage);
+                        var chipAndPinRequestMessage = JsonConvert.DeserializeObject<ChipAndPinRequestMessage>(parsableMessage);
+                        SendToHandler(chipAndPinRequestMessage);
                         break;
                     case "Print":
                         // Print messages need the element converter to resolve their polymorphic

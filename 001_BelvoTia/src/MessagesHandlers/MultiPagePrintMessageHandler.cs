@@ -27,8 +27,8 @@ namespace BelvoTia.MessagesHandlers
             _log.Info("Adding message to print queue.");
             // The message's printer id is resolved against the user's configured printers before
             // queuing.
-            var p = _config.UserSettings.GetPrinter(message.PrinterId);
-            _printQueue.Add(message, p);
+            var printer = _config.UserSettings.GetPrinter(message.PrinterId);
+            _printQueue.Add(message, printer);
         }
 
         private readonly ILog _log;

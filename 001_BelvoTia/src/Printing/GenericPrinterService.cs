@@ -32,14 +32,14 @@ namespace BelvoTia.Printing
 		private void PrintUsingFgl(BelvoTia.Printing.Queuing.MultiPagePrintJob job)
 		{
 			var fglPages = _fglRenderer.Render(job.Document.Pages, job.Printer);
-			var driver = _windowsDriverFactory.Create(job.Printer.OsPrinterName, CreateDocNameGuid());
+			var driver = _windowsDriverFactory.Create(job.Printer.OsPrinterName, CreateDocName());
 			driver.PrintPages(fglPages);
 		}
 
 		/// <summary>
-		/// Despite the name, always returns the fixed name "document".
+		/// Always the fixed name "document".
 		/// </summary>
-		private static string CreateDocNameGuid()
+		private static string CreateDocName()
 		{
 			return "document";
 		}

@@ -194,9 +194,9 @@ namespace BelvoTia.Printing.FGL
                 orientation = Fgl.Ladder;
             }
 
-            var prRotation = AngleToRotation(rotation);
+            var rotationCommand = AngleToRotation(rotation);
 
-            return $"{prRotation}<{typeCommand}{orientation}{height}>";
+            return $"{rotationCommand}<{typeCommand}{orientation}{height}>";
         }
         private readonly Lazy<double> _dpi;
         private readonly GraphicsTransformStack _transform;

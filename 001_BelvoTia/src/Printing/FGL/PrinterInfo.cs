@@ -113,8 +113,7 @@ namespace BelvoTia.Printing.FGL
             var cbNeeded = 0;
             // With a zero-length buffer the first call is expected to fail and report the required
             // size in cbNeeded. Success here is treated as an invalid handle.
-            var cch = GetPrinter(_hPrinter, Level, _pPrinterInfo, 0, out cbNeeded);
-            if (!cch)
+            if (!GetPrinter(_hPrinter, Level, _pPrinterInfo, 0, out cbNeeded))
             {
                 _pPrinterInfo = Marshal.AllocHGlobal(cbNeeded);
                 _log.DebugFormat("alloc page size of {0} bytes to _pPrinterInfo {1}.", cbNeeded, _pPrinterInfo);

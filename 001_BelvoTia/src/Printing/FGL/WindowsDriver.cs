@@ -173,14 +173,14 @@ namespace BelvoTia.Printing.FGL
                 pResult = Marshal.AllocCoTaskMem(1024); // alloc one page size of ANSI string.
                 _log.DebugFormat("alloc {0} to pResult {1}.", 1024, pResult);
 
-                var initByte = new byte[1024];
+                var bytes = new byte[1024];
                 Int32 dwRead;
                 if (ReadPrinter(_pReadPrinterHandle, pResult, 1024, out dwRead))
                 {
                     // Marshal from unmanaged to managed memory.
-                    Marshal.Copy(pResult, initByte, 0, dwRead);
+                    Marshal.Copy(pResult, bytes, 0, dwRead);
                     // Only dwRead bytes are decoded, not the full buffer.
-                    result = Encoding.ASCII.GetString(initByte, 0, dwRead);
+                    result = Encoding.ASCII.GetString(bytes, 0, dwRead);
                 }
             }
             finally

@@ -83,7 +83,7 @@ namespace BelvoTia.Printing.Queuing
                 //make sure buffer doesn't change while extracting a batch from the queue
                 lock (_buffer)
                 {
-                    if (CurrentJobId() == null && _buffer.Any()) ExtractJobfromBuffer();
+                    if (CurrentJobId() == null && _buffer.Any()) ExtractJobFromBuffer();
                 }
 
                 //if we timeout waiting for new messages check the buffer again to see if we missed someone
@@ -92,7 +92,7 @@ namespace BelvoTia.Printing.Queuing
                     lock (_buffer)
                     {
                         _lastJobId = null;
-                        if (CurrentJobId() == null && _buffer.Any()) ExtractJobfromBuffer();
+                        if (CurrentJobId() == null && _buffer.Any()) ExtractJobFromBuffer();
                     }
 
                     //once everything is in current, take will block
@@ -151,7 +151,7 @@ namespace BelvoTia.Printing.Queuing
         /// Moves every buffered job of the oldest buffered batch, in their original order, into the
         /// active queue.
         /// </summary>
-        private void ExtractJobfromBuffer()
+        private void ExtractJobFromBuffer()
         {
             var currentJobId = _buffer.First().BatchId;
             foreach (var job in _buffer.Where(x => x.BatchId == currentJobId)) _currentJob.Add(job);

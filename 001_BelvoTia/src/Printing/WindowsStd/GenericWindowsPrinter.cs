@@ -340,20 +340,20 @@ namespace BelvoTia.Printing.WindowsStd
                 using (var ms = new MemoryStream())
                 {
                     renderer.WriteToStream(qr.Matrix, System.Drawing.Imaging.ImageFormat.Png, ms);
-                    using var prBitmap = new System.Drawing.Bitmap(ms);
+                    using var qrBitmap = new System.Drawing.Bitmap(ms);
                     // The scale fits the bitmap's height into the element height, less the label
                     // band when there is one; the width follows that same scale.
                     var pixelScale = (float)(element.IncludeLabel
                                          ? ToDocumentUnits(element.Height) - labelHeight
-                                         : ToDocumentUnits(element.Height)) / prBitmap.Height;
+                                         : ToDocumentUnits(element.Height)) / qrBitmap.Height;
                     // Centres the square code horizontally within the element width.
-                    var xOffset = (ToDocumentUnits(element.Width) - prBitmap.Width * pixelScale) / 2;
+                    var xOffset = (ToDocumentUnits(element.Width) - qrBitmap.Width * pixelScale) / 2;
                     var prevInterpolationMode = _transformStack.Graphics.InterpolationMode;
                     // Nearest-neighbour scaling keeps module and bar edges sharp instead of
                     // blurring them into grey.
                     _transformStack.Graphics.InterpolationMode = InterpolationMode.NearestNeighbor;
-                    _transformStack.Graphics.DrawImage(prBitmap, xOffset, 0, prBitmap.Width * pixelScale,
-                        prBitmap.Height * pixelScale);
+                    _transformStack.Graphics.DrawImage(qrBitmap, xOffset, 0, qrBitmap.Width * pixelScale,
+                        qrBitmap.Height * pixelScale);
                     _transformStack.Graphics.InterpolationMode = prevInterpolationMode;
                 }
             }
@@ -374,17 +374,16 @@ namespace BelvoTia.Printing.WindowsStd
                         barcodeType = BarcodeLib.TYPE.CODE128;
                         break;
                 }
-                // Despite its name this holds pixels per millimetre at 300 dpi: 300 / 25.4 ≈ 11.8,
-                // truncated to 11.
-                var dpi = (int)(300 / MeasurementConversions.InchesToMillimetres);
+                // Pixels per millimetre at 300 dpi: 300 / 25.4 ≈ 11.8, truncated to 11.
+                var pixelsPerMillimetre = (int)(300 / MeasurementConversions.InchesToMillimetres);
                 var elementHeight = ToDocumentUnits(element.Height);
                 // Half a unit is taken off with the label so the bars do not touch the label band.
                 var imageHeight = element.IncludeLabel
                                      ? elementHeight - labelHeight - 0.5
                                      : elementHeight;
                 using var barcodeImage = barcode.Encode(barcodeType, element.Data,
-                    (int)Math.Round(element.Width * dpi), 
-                    (int)Math.Round(imageHeight / MeasurementConversions.MillimetresToHundredsOfInch * dpi));
+                    (int)Math.Round(element.Width * pixelsPerMillimetre), 
+                    (int)Math.Round(imageHeight / MeasurementConversions.MillimetresToHundredsOfInch * pixelsPerMillimetre));
                 var prevInterpolationMode = _transformStack.Graphics.InterpolationMode;
                 _transformStack.Graphics.InterpolationMode = InterpolationMode.NearestNeighbor;
                 _transformStack.Graphics.DrawImage(barcodeImage, 0, 0,
