@@ -95,8 +95,7 @@ namespace BelvoTia.MessagesDispatching
             }
 
             var bytedMessage = JsonConvert.DeserializeObject<byte[]>(message);
-            var unzipped = _zipHandler.Unzip(bytedMessage);
-            return unzipped;
+            return _zipHandler.Unzip(bytedMessage);
         }
 
         private void SendToHandler<T>(T message) where T : ISellaroToAppMessage

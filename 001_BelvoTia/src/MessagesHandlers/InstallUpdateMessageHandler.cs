@@ -17,8 +17,7 @@ namespace BelvoTia.MessagesHandlers
 
         public void Handle(InstallUpdateMessage message)
         {
-            // The false argument is passed straight to the updater, whose meaning for it lies in
-            // AppUpdater.
+            // Not asked for by the user, so the update waits while the settings window is open.
             _appUpdater.CheckForUpdate(false);
         }
     }

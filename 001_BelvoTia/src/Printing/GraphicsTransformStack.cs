@@ -94,7 +94,7 @@ namespace BelvoTia.Printing
             {
                 // Negated because element rotation runs opposite to the Graphics rotation
                 // direction.
-                Graphics.RotateTransform((float)(-element.Rotation));
+                Graphics.RotateTransform(-element.Rotation);
             }
         }
 

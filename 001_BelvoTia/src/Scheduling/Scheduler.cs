@@ -1,6 +1,5 @@
 using System;
 using System.Timers;
-using TimeSpan = System.TimeSpan;
 
 namespace BelvoTia.Scheduling
 {

@@ -8,8 +8,6 @@ namespace BelvoTia.Services
     {
         public byte[] Zip(string uncompressed)
         {
-            byte[] compressed;
-
             using (var compressedStream = new MemoryStream())
             {
                 // The writer has to be disposed before the gzip stream, and both before ToArray,
@@ -23,10 +21,8 @@ namespace BelvoTia.Services
                     }
                 }
 
-                compressed = compressedStream.ToArray();
+                return compressedStream.ToArray();
             }
-
-            return compressed;   
         }
 
         /// <summary>
@@ -35,20 +31,16 @@ namespace BelvoTia.Services
         /// </summary>
         public string Unzip(byte[] compressed)
         {         
-            string decompressed = null;
-            
-           using (var stream = new MemoryStream(compressed))
+            using (var stream = new MemoryStream(compressed))
             {
                 using(var gzip = new GZipStream(stream, CompressionMode.Decompress))
                 {
                     using (var reader = new StreamReader(gzip, Encoding.UTF8))
                     {
-                        decompressed = reader.ReadToEnd();
+                        return reader.ReadToEnd();
                     }
                 }
-            }   
-
-            return decompressed;
+            }
         }
     }
 }

@@ -251,15 +251,13 @@ namespace BelvoTia.SignalR
                 return;
             }
 
+            var innerException = exception.InnerException;
+            while(innerException != null)
             {
-                var innerException = exception.InnerException;
-                while(innerException != null)
-                {
-                    _log.Error($"An error occurred while establishing a connection to SignalR (exception: {innerException.Message})");
-                    innerException = innerException.InnerException;
-                }
+                _log.Error($"An error occurred while establishing a connection to SignalR (exception: {innerException.Message})");
+                innerException = innerException.InnerException;
             }
-     
+
             _log.Error($"An error occurred while establishing a connection to SignalR (exception: {exception.Message}), retrying...");
             if (retries > MaxRetriesPriorToRemoteLogging)
             {
@@ -333,7 +331,7 @@ namespace BelvoTia.SignalR
         public void FailureLogTimeout()
         {
             // If connected the timer isn't relevant (as this event only gets hit if disconnected!).
-            if (_connectionWrapper.HubConnectionState == Microsoft.AspNetCore.SignalR.Client.HubConnectionState.Connected)
+            if (_connectionWrapper.HubConnectionState == HubConnectionState.Connected)
             {
                 _failureLogTimer.Stop();
                 return;
@@ -341,8 +339,7 @@ namespace BelvoTia.SignalR
 
             var message = "Stuck waiting to connect to SignalR...";
             _log.Warn(message);
-            var dt = DateTime.UtcNow;
-            _remoteLogger.LogError(new Exception(message), dt);
+            _remoteLogger.LogError(new Exception(message), DateTime.UtcNow);
         }
     }
 }

@@ -37,9 +37,9 @@ namespace BelvoTia.SignalR
             });
             // The events are raised through Task.Run so that a slow handler does not hold up
             // SignalR's own callback.
-            _hubConnection.Closed += async (error) => await System.Threading.Tasks.Task.Run(() => OnClosed?.Invoke(this, new ConnectionFailureMessageArgs(error?.Message)));
-            _hubConnection.Reconnected += async (error) => await System.Threading.Tasks.Task.Run(() => OnReconnected?.Invoke(this, EventArgs.Empty));
-            _hubConnection.Reconnecting += async (error) => await System.Threading.Tasks.Task.Run(() => OnReconnecting?.Invoke(this, new ConnectionFailureMessageArgs(error?.Message)));
+            _hubConnection.Closed += async (error) => await Task.Run(() => OnClosed?.Invoke(this, new ConnectionFailureMessageArgs(error?.Message)));
+            _hubConnection.Reconnected += async (error) => await Task.Run(() => OnReconnected?.Invoke(this, EventArgs.Empty));
+            _hubConnection.Reconnecting += async (error) => await Task.Run(() => OnReconnecting?.Invoke(this, new ConnectionFailureMessageArgs(error?.Message)));
         }
 
         public Task StartAsync(CancellationToken token)

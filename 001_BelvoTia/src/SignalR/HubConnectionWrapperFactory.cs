@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.Extensions.Logging;
 using Sellaro.BelvoTia.Library;
 using BelvoTia.Logging;
-using Log4NetLoggingProvider = BelvoTia.Logging.Log4NetLoggingProvider;
 
 namespace BelvoTia.SignalR
 {

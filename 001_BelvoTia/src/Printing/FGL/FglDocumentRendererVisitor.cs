@@ -74,8 +74,7 @@ namespace BelvoTia.Printing.FGL
             var point = _transform.TranslationBaseUnit;
             // Order matters: position, then rotation and type/height selector, then the optional
             // label flag, width, then the framed data.
-            var result = $"<RC{Math.Round(point.Y * _dpi.Value / 100)},{Math.Round(point.X * _dpi.Value / 100)}>{GetBarcodeSelectorCommand(element, _transform.GetRotation())}{humanReadableSuffix}{barcodeWidthCommand}{WrapBarcode(element.Data, element.BarcodeType)}";
-            return result;
+            return $"<RC{Math.Round(point.Y * _dpi.Value / 100)},{Math.Round(point.X * _dpi.Value / 100)}>{GetBarcodeSelectorCommand(element, _transform.GetRotation())}{humanReadableSuffix}{barcodeWidthCommand}{WrapBarcode(element.Data, element.BarcodeType)}";
         }
 
         /// <summary>

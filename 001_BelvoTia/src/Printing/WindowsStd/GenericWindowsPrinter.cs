@@ -81,7 +81,6 @@ namespace BelvoTia.Printing.WindowsStd
                     // known to be drawn before the document is disposed.
                     using var printed = new EventWaitHandle(false, EventResetMode.AutoReset);
 
-                    var localDocument = document;
                     printDocument.PrintPage += (sender, args) =>
                     {
                         _log.Debug("printDocument.PrintPage()");
@@ -92,11 +91,11 @@ namespace BelvoTia.Printing.WindowsStd
                         var transformStack = new GraphicsTransformStack(args.Graphics);
                         // Orientation is applied before the document and printer offsets, so those
                         // offsets act in the rotated frame.
-                        transformStack.ApplyOrientation(localDocument);
-                        transformStack.Apply(localDocument, _printer);
+                        transformStack.ApplyOrientation(document);
+                        transformStack.Apply(document, _printer);
 
-                        var visitor = new PrintRenderVisitor(transformStack, _installedFonts, localDocument.RotationMode);
-                        foreach (var element in localDocument.Elements)
+                        var visitor = new PrintRenderVisitor(transformStack, _installedFonts, document.RotationMode);
+                        foreach (var element in document.Elements)
                         {
                             // Each element adds its own translate and rotate; saving and restoring
                             // isolates them so one element's transform never leaks into the next.
@@ -421,8 +420,7 @@ namespace BelvoTia.Printing.WindowsStd
 
             pen.DashStyle = DashStyle.Solid;
             
-            const double target = 60;
-            const double size = target;
+            const double size = 60;
             args.Graphics.DrawLine(pen, 0, 0, ToDocumentUnits(size / 2), ToDocumentUnits(size / 2));
             args.Graphics.DrawLine(pen, 0, 0, ToDocumentUnits(size / 2), ToDocumentUnits(size / 3));
             args.Graphics.DrawLine(pen, 0, 0, ToDocumentUnits(size / 2), ToDocumentUnits(size / 4));
