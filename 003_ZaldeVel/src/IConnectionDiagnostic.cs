@@ -1,0 +1,7 @@
+namespace ZaldeVel
+{
+	public interface IConnectionDiagnostic
+	{
+		DiagnosticFailure Diagnose();
+	}
+}
