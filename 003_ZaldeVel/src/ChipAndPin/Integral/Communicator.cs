@@ -44,7 +44,7 @@ namespace ZaldeVel.ChipAndPin.Integral
         private readonly ILog _log;
         public INTEGRAL_TRANSACTIONTYPE TransactionType { get; private set; }
 
-        public DateTime TransactiondDateTime { get; private set; }
+        public DateTime TransactionDateTime { get; private set; }
 
         public Communicator(IIpcMessageSender service, ILog log, Settings settings)
         {
@@ -84,7 +84,7 @@ namespace ZaldeVel.ChipAndPin.Integral
                 TransactionType = INTEGRAL_TRANSACTIONTYPE.INT_TT_SALE;
                 // Set before the terminal call, so the receipt listener treats the receipts that
                 // follow as a new transaction and restarts its count at 0.
-                TransactiondDateTime = DateTime.Now;
+                TransactionDateTime = DateTime.Now;
                 // The till and transaction fields are passed by ref, so the library's output lands
                 // in the objects the receipt listener reads.
                 var retval = trans.Process3(TransactionType, (int)amount.TinyValue, transactionCode, ref _tillInfo, ref _transactionInfo);

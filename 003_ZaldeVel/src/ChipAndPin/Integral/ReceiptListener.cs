@@ -101,14 +101,14 @@ namespace ZaldeVel.ChipAndPin.Integral
 
             // A different transaction start time means a new transaction, so reading restarts at
             // index 0.
-            if (_communicator.TransactiondDateTime != _lastTransactionDateTime) _receiptCount = 0;
+            if (_communicator.TransactionDateTime != _lastTransactionDateTime) _receiptCount = 0;
 
             // Sends every receipt added since the last poll. For example, with 1 already sent and
             // 3 reported, indexes 1 and 2 go out and the counter becomes 3. With no new receipts,
             // nothing changes. A receipt that fails to send is tried again at the next poll.
             for (var i = _receiptCount; i < count; i++)
             {
-                _lastTransactionDateTime = _communicator.TransactiondDateTime;
+                _lastTransactionDateTime = _communicator.TransactionDateTime;
                 var rawReceipt = _receiptProvider.GetReceiptText(i);
 
                 // Address lines that were never set are null and get no ", " before them. "1 High
@@ -123,7 +123,7 @@ namespace ZaldeVel.ChipAndPin.Integral
                     MerchantName = _communicator.TillInfo.strMerchantName,
                     CustomerCopy = CustomerReceipts.Contains(_receiptProvider.GetReceiptType(i)),
                     SignatureSlip = _receiptProvider.IsSignatureRequired(i),
-                    TransactionDateTime = _communicator.TransactiondDateTime,
+                    TransactionDateTime = _communicator.TransactionDateTime,
                     TransactionType = _communicator.TransactionType.ToString()
                 };
 

@@ -113,7 +113,7 @@ namespace ZaldeVel.ChipAndPin.Integral
 
             // The transaction start time identifies a transaction. When it differs from the one
             // last printed, reading restarts at index 0.
-            if (_communicator.TransactiondDateTime != _lastTransactionDateTime) _receiptCount = 0; // reset counter if new transaction
+            if (_communicator.TransactionDateTime != _lastTransactionDateTime) _receiptCount = 0; // reset counter if new transaction
 
             // Sends every receipt added since the last poll. For example, if 2 were sent and the
             // provider now reports 4, indexes 2 and 3 go out and the counter becomes 4. With no
@@ -122,7 +122,7 @@ namespace ZaldeVel.ChipAndPin.Integral
             // the next poll, and those after it are not lost.
             for (var i = _receiptCount; i < count; i++)
             {
-                _lastTransactionDateTime = _communicator.TransactiondDateTime;
+                _lastTransactionDateTime = _communicator.TransactionDateTime;
                 var rawReceipt = _receiptProvider.GetReceiptText(i);
 
                 // The address lines are joined with ", ", with a separator only before lines that
@@ -140,7 +140,7 @@ namespace ZaldeVel.ChipAndPin.Integral
                     MerchantName = _communicator.TillInfo.MerchantName,
                     CustomerCopy = CustomerReceipts.Contains(_receiptProvider.GetReceiptType(i)),
                     SignatureSlip = _receiptProvider.IsSignatureRequired(i),
-                    TransactionDateTime = _communicator.TransactiondDateTime,
+                    TransactionDateTime = _communicator.TransactionDateTime,
                     TransactionType = _communicator.TransactionType.ToString()
                 };
 

@@ -41,7 +41,7 @@ namespace ZaldeVel.ChipAndPin.Integral.V14
         public TransactionHook.TRANSACTIONHOOK_TRANSACTIONTYPE TransactionType { get; private set; }
         public bool TransactionInProgress { get; private set; }
 
-        public DateTime TransactiondDateTime { get; private set; }
+        public DateTime TransactionDateTime { get; private set; }
 
         public V14Communicator(IIpcMessageSender service, ILog log, Settings settings)
         {
@@ -94,7 +94,7 @@ namespace ZaldeVel.ChipAndPin.Integral.V14
                 TransactionType = TransactionHook.TRANSACTIONHOOK_TRANSACTIONTYPE.Sale;
                 // Set before the terminal call, so the receipt listener restarts its count at 0
                 // for this transaction.
-                TransactiondDateTime = DateTime.Now;
+                TransactionDateTime = DateTime.Now;
                 TransactionInProgress = true;
                 _log.Info("transaction in progress");
                 // Passed by ref, so the library's output lands in the objects the receipt listener
