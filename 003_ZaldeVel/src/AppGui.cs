@@ -44,7 +44,7 @@ namespace ZaldeVel
             Application.SetCompatibleTextRenderingDefault(false);
             Application.ApplicationExit += (sender, args) => OnExit();
 
-            _service = new IpcMessengerClient(BelvoTiaIpc.MyGuiName, "BoxOfficeApp", "Service", _log)
+            _service = new IpcMessengerClient(BelvoTiaIpc.MyGuiName, BelvoTiaIpc.HubIdentifier, BelvoTiaIpc.AppService, _log)
                                             {ThreadAppartmentState = ApartmentState.STA};
 
             _service.MessageReceived += (sender, e) => IpcMessengerOnMessageReceived(e);

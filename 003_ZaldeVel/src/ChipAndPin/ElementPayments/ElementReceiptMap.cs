@@ -33,9 +33,8 @@ namespace ZaldeVel.ChipAndPin.ElementPayments
 
             if (!IsTransactionSuccessful(source))
             {
-                // This exact text is what MerchantReceiptProcessor checks to drop the signature
-                // slip, so both must change together.
-                receipt.DiagnosticMessage = "declined";
+                // MerchantReceiptProcessor checks for this text to drop the signature slip.
+                receipt.DiagnosticMessage = ElementConstants.DiagnosticMessageDeclined;
             }
 
             if (source.Emv != null)
@@ -63,7 +62,7 @@ namespace ZaldeVel.ChipAndPin.ElementPayments
             // A null StatusCode throws here; the comparison ignores case.
             string statusCode = response.StatusCode.ToLower();
 
-            return statusCode == "success" || statusCode == "approved";
+            return statusCode == ElementConstants.ElementStatusCodeSuccess || statusCode == ElementConstants.ElementStatusCodeApproved;
         }
 
         private static TransactionSourceEnum Map(EntryMode entryMode)

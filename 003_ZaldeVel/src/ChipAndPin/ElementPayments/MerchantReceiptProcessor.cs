@@ -23,9 +23,9 @@ namespace ZaldeVel.ChipAndPin.ElementPayments
 
         private bool ShouldPrintSignatureSlipOnMerchantReceipt(PrintElementReceiptMessage receiptMessage)
         {
-            // Depends on ElementReceiptMap writing exactly "declined"; any other diagnostic text
+            // Any other diagnostic text than the one ElementReceiptMap writes for a declined sale
             // still prints the slip.
-            return receiptMessage.DiagnosticMessage != "declined";
+            return receiptMessage.DiagnosticMessage != ElementConstants.DiagnosticMessageDeclined;
         }
     }
 }
