@@ -154,7 +154,6 @@ namespace ZaldeVel
         {
             get
             {
-                _cashDrawer.ID = _cashDrawer.ID;
                 _cashDrawer.Name = sellaroCashDrawerNameBox.Text;
                 return _cashDrawer;
             }
