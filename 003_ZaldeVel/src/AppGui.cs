@@ -12,7 +12,6 @@ using Sellaro.BelvoTia.Library.ServiceToGuiMessages;
 using BelvoTia.Common;
 using System.Configuration;
 using Sellaro.IPC.Messages;
-using ChipAndPin = ZaldeVel.ChipAndPin;
 using System.Security.AccessControl;
 using System.Security.Principal;
 
