@@ -53,17 +53,17 @@ namespace Sellaro.BelvoTia.Library.PrinterService
             }
 
             // 300 / 25.4 truncates to 11 pixels per mm. For example, 40 mm gives 440 pixels.
-            int dpi = (int) (300 / MeasurementConversions.InchesToMillimetres);
+            int pixelsPerMillimetre = (int) (300 / MeasurementConversions.InchesToMillimetres);
             int biggestHeight = ToDocumentUnits(element.Height);
             // The 0.5 gap matches what ElementRenderer.GetBarcodeHeight subtracts, so the bars and
             // the label don't overlap.
-            var blockheight = element.IncludeLabel ? biggestHeight - labelHeight - 0.5 : biggestHeight;
+            var blockHeight = element.IncludeLabel ? biggestHeight - labelHeight - 0.5 : biggestHeight;
 
             return barcode.Encode(
                 barcodeType,
                 element.Data,
-                (int) System.Math.Round((double) (element.Width * dpi)),
-                (int) System.Math.Round((blockheight / MeasurementConversions.MillimetresToHundredsOfInch) * dpi)
+                (int) System.Math.Round(element.Width * pixelsPerMillimetre),
+                (int) System.Math.Round((blockHeight / MeasurementConversions.MillimetresToHundredsOfInch) * pixelsPerMillimetre)
                 );
         }
 

@@ -23,11 +23,11 @@ namespace Sellaro.BelvoTia.Library.PrinterService
         public void Print(SellaroPrinter printer)
         {
             var exampleDocument = MakeTestMultiPageDocument();
-            var sdsc = _printDocumentFactory.MakePrintDocument(exampleDocument, printer);
+            var printDocument = _printDocumentFactory.MakePrintDocument(exampleDocument, printer);
             // The settings are made after the print document exists because the PDF file name
             // comes from the document's name.
-            sdsc.PrinterSettings = _printerSettingsFactory.Create(printer.OsPrinterName, sdsc.DocumentName);
-            sdsc.DoPrint();
+            printDocument.PrinterSettings = _printerSettingsFactory.Create(printer.OsPrinterName, printDocument.DocumentName);
+            printDocument.DoPrint();
         }
 
         private static MultiPageDocument MakeTestMultiPageDocument()
