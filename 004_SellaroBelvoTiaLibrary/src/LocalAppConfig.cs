@@ -37,9 +37,8 @@ namespace Sellaro.BelvoTia.Library
                     return _boxOfficeFunctionAppUri;
                 }
 
-                string value = AppSettings.Get("BoxOfficeFunctionAppUri");
                 // Throws if the key is missing or the value is not an absolute URI.
-                _boxOfficeFunctionAppUri = new Uri(value);
+                _boxOfficeFunctionAppUri = new Uri(AppSettings.Get("BoxOfficeFunctionAppUri"));
 
                 return _boxOfficeFunctionAppUri;
             }
@@ -61,8 +60,7 @@ namespace Sellaro.BelvoTia.Library
                     return _loggingFunctionKey;
                 }
 
-                string value = AppSettings.Get("LoggingFunctionKey");
-                _loggingFunctionKey = value;
+                _loggingFunctionKey = AppSettings.Get("LoggingFunctionKey");
 
                 return _loggingFunctionKey;
             }
@@ -82,8 +80,7 @@ namespace Sellaro.BelvoTia.Library
                     return _isAppBarredFunctionKey;
                 }
 
-                string value = AppSettings.Get("IsAppBarredFunctionKey");
-                _isAppBarredFunctionKey = value;
+                _isAppBarredFunctionKey = AppSettings.Get("IsAppBarredFunctionKey");
 
                 return _isAppBarredFunctionKey;
             }
@@ -100,19 +97,18 @@ namespace Sellaro.BelvoTia.Library
             {
                 // Zero means not yet read, so a configured or assigned 0 is reread from config on
                 // each get; int.Parse throws if the key is missing or not a number.
-                if (_pingFrequencyInMinutes != 0)
+                if (_pingFrequencyInSeconds != 0)
                 {
-                    return _pingFrequencyInMinutes;
+                    return _pingFrequencyInSeconds;
                 }
 
-                int value = int.Parse(AppSettings.Get("PingFrequencyInSeconds"));
-                _pingFrequencyInMinutes = value;
+                _pingFrequencyInSeconds = int.Parse(AppSettings.Get("PingFrequencyInSeconds"));
 
-                return _pingFrequencyInMinutes;
+                return _pingFrequencyInSeconds;
             }
             set
             {
-                _pingFrequencyInMinutes = value;
+                _pingFrequencyInSeconds = value;
             }
         }
 
@@ -128,7 +124,7 @@ namespace Sellaro.BelvoTia.Library
         public IEnumerable<int> GuiSessionIds
         {
             get => _guiSessionIds ?? new int[] { };
-            set => _guiSessionIds = value?.ToArray() ?? null;
+            set => _guiSessionIds = value?.ToArray();
         }
 
         /// <summary>
@@ -207,7 +203,7 @@ namespace Sellaro.BelvoTia.Library
 
         public int AppBlobId { get; set; }
 
-        private int _pingFrequencyInMinutes;
+        private int _pingFrequencyInSeconds;
         private string _loggingFunctionKey;
         private string _isAppBarredFunctionKey;
         private Uri _boxOfficeFunctionAppUri;
