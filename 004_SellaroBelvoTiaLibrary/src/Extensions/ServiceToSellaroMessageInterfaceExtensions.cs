@@ -21,9 +21,7 @@ namespace Sellaro.BelvoTia.Library.Extensions
 
         private static string ChipAndPinResponseMessageLogSummary(ChipAndPinResponseMessage message, WebRequest request)
         {
-            var status = message.Status;
-
-            return $"{GenericLogSummary(message, request)} Chip And Pin Response Status: {status}";
+            return $"{GenericLogSummary(message, request)} Chip And Pin Response Status: {message.Status}";
         }
 
         private static string GenericLogSummary(IServiceToSellaroMessage message, WebRequest request)

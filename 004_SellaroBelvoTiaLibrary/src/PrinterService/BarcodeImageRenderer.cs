@@ -4,7 +4,7 @@ using Gma.QrCodeNet.Encoding.Windows.Render;
 using Sellaro.Documents;
 using Sellaro.BelvoTia.Library.PrinterService.Interfaces;
 using ImageFormat = System.Drawing.Imaging.ImageFormat;
-using IO = System.IO;
+using System.IO;
 
 namespace Sellaro.BelvoTia.Library.PrinterService
 {
@@ -23,7 +23,7 @@ namespace Sellaro.BelvoTia.Library.PrinterService
             // scans.
             QrCode qrCode = new QrEncoder(ErrorCorrectionLevel.H).Encode(element.Data);
             
-            using (IO.MemoryStream stream = new IO.MemoryStream())
+            using (MemoryStream stream = new MemoryStream())
             {
                 // Sets a fixed 200-pixel size with a two-module quiet zone. The caller scales the
                 // image to fit the element, so only the aspect ratio matters.
@@ -40,7 +40,7 @@ namespace Sellaro.BelvoTia.Library.PrinterService
 
         public virtual Image Render1DBarcodeImage(BarcodeElement element, int labelHeight)
         {
-            var barcode = new global::BarcodeLib.Barcode
+            var barcode = new BarcodeLib.Barcode
             {
                 IncludeLabel = false
             };

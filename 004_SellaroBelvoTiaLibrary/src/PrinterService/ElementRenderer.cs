@@ -4,7 +4,7 @@ using System.Drawing.Drawing2D;
 using System.Linq;
 using Sellaro.Documents;
 using Sellaro.BelvoTia.Library.PrinterService.Interfaces;
-using IO = System.IO;
+using System.IO;
 using ImageFormat = System.Drawing.Imaging.ImageFormat;
 
 namespace Sellaro.BelvoTia.Library.PrinterService
@@ -37,16 +37,16 @@ namespace Sellaro.BelvoTia.Library.PrinterService
             GraphicsState state = _extendedGraphics.Save();
             switch (element)
             {
-                case ImageElement _:
-                    Render(element as ImageElement);
+                case ImageElement imageElement:
+                    Render(imageElement);
                     break;
 
-                case TextElement _:
-                    Render(element as TextElement, rotationMode);
+                case TextElement textElement:
+                    Render(textElement, rotationMode);
                     break;
 
-                case BarcodeElement _:
-                    Render(element as BarcodeElement);
+                case BarcodeElement barcodeElement:
+                    Render(barcodeElement);
                     break;
             }
 
@@ -57,7 +57,7 @@ namespace Sellaro.BelvoTia.Library.PrinterService
         {
             _extendedGraphics.Apply(element);
 
-            using (IO.MemoryStream ms = new IO.MemoryStream(element.ImageData))
+            using (MemoryStream ms = new MemoryStream(element.ImageData))
             {
                 using Image bitmap = Image.FromStream(ms);
                 _extendedGraphics.DrawImage(bitmap, 0, 0, MeasurementConversions.ToHundredthsOfInch(element.Width), MeasurementConversions.ToHundredthsOfInch(element.Height));
@@ -107,14 +107,12 @@ namespace Sellaro.BelvoTia.Library.PrinterService
 
             // Moves down to the bottom strip of the element, where the label is drawn.
             _extendedGraphics.TranslateTransform(0, (float) GetDy(barcodeElement));
-            {
-                _extendedGraphics.DrawString(barcodeElement.LabelText, font, Brushes.Black, CreateBarcodeRectangle(barcodeElement.Width, font),
-                    new StringFormat
-                    {
-                        Alignment = StringAlignment.Center,
-                        LineAlignment = StringAlignment.Center
-                    });
-            }
+            _extendedGraphics.DrawString(barcodeElement.LabelText, font, Brushes.Black, CreateBarcodeRectangle(barcodeElement.Width, font),
+                new StringFormat
+                {
+                    Alignment = StringAlignment.Center,
+                    LineAlignment = StringAlignment.Center
+                });
         }
 
         private void DrawImageForBarcode(BarcodeElement barcodeElement)

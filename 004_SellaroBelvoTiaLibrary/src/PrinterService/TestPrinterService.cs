@@ -38,7 +38,7 @@ namespace Sellaro.BelvoTia.Library.PrinterService
             List<DocumentElement> elements = page.Elements;
             // The position is in millimetres, like the page size, and is converted to hundredths
             // of an inch when drawn.
-            var textElement = new TextElement { FontName = "Arial", FontSize = 12, FontStyle = (byte)FontStyleType.Regular, Position = new Position(15, 20), Rotation = 0, Text = "TEST" };
+            var textElement = new TextElement { FontName = "Arial", FontSize = 12, FontStyle = FontStyleType.Regular, Position = new Position(15, 20), Rotation = 0, Text = "TEST" };
             elements.Add(textElement);
             // The page is 60 by 60 millimetres, small enough for label and ticket stock.
             page.Height = 60;
