@@ -136,6 +136,8 @@ namespace Sellaro.IPC
                 if (name == null) return;
                 lock (_clients)
                 {
+                    // Accepted while Dispose ran: closed below, as Dispose closes the others.
+                    if (_disposed) return;
                     if (_clients.TryGetValue(name, out var older)) older.Dispose();
                     _clients[name] = pipe;
                 }
