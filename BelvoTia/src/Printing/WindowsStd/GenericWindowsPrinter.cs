@@ -8,6 +8,7 @@ using System.Drawing.Printing;
 using System.Drawing.Text;
 using System.IO;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
 using log4net;
@@ -80,6 +81,7 @@ namespace BelvoTia.Printing.WindowsStd
                     // AutoReset handle signalled from PrintPage; Print waits on it so the page is
                     // known to be drawn before the document is disposed.
                     using var printed = new EventWaitHandle(false, EventResetMode.AutoReset);
+                    ExceptionDispatchInfo failed = null;
 
                     printDocument.PrintPage += (sender, args) =>
                     {
@@ -100,7 +102,19 @@ namespace BelvoTia.Printing.WindowsStd
                             // Each element adds its own translate and rotate; saving and restoring
                             // isolates them so one element's transform never leaks into the next.
                             var state = args.Graphics.Save();
-                            element.Accept(visitor);
+                            try
+                            {
+                                element.Accept(visitor);
+                            }
+                            catch (Exception e)
+                            {
+                                // The page is cancelled and its error thrown once Print has ended
+                                // the job: Mono does not end a job whose page throws, and the job
+                                // it keeps can later stop another print from starting.
+                                failed = ExceptionDispatchInfo.Capture(e);
+                                args.Cancel = true;
+                                break;
+                            }
                             args.Graphics.Restore(state);
                         }
 
@@ -125,6 +139,7 @@ namespace BelvoTia.Printing.WindowsStd
                     // A print that failed, before or while drawing its page, throws here rather
                     // than leave the wait below without the handle ever being set.
                     task.GetAwaiter().GetResult();
+                    failed?.Throw();
                     _log.Info("Waiting until document printed");
                     // The timeout only covers Print returning; this wait has no timeout and blocks
                     // until the PrintPage handler has set the handle.
