@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using BoxOffice.Tests;
 using Xunit;
 
 namespace WeltaZo.Tests
@@ -28,6 +29,7 @@ namespace WeltaZo.Tests
         [Fact]
         public void TheServiceRestartsTheAppWhenItExitsAndKillsItOnStop()
         {
+            using var turn = ProgramIpcNames.Take();
             var service = new WeltaZo();
             service.StartApp();
             var first = WaitForApp(service, app => true);
@@ -45,6 +47,7 @@ namespace WeltaZo.Tests
         [Fact]
         public void StartedWithDebugItWritesTheDebugLog()
         {
+            using var turn = ProgramIpcNames.Take();
             var debugLog = Path.Combine(Environment.CurrentDirectory, @"c:\Service.debug.log");
             File.Delete(debugLog);
             var service = new Service();

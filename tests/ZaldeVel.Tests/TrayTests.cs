@@ -11,6 +11,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Timers;
 using System.Windows.Forms;
+using BoxOffice.Tests;
 using log4net;
 using Sellaro.BelvoTia.Library;
 using Sellaro.BelvoTia.Library.GuiToServiceMessages;
@@ -134,6 +135,7 @@ namespace ZaldeVel.Tests
         [Fact]
         public void RegistrationErrorsAreExplainedAndOtherErrorsShownWhole()
         {
+            using var turn = ProgramIpcNames.Take();
             var gui = new AppGui(LogManager.GetLogger("test"));
             try
             {
@@ -154,6 +156,7 @@ namespace ZaldeVel.Tests
         [Fact]
         public void OpenCanBeClickedAgainAfterARequestThatFailed()
         {
+            using var turn = ProgramIpcNames.Take();
             var gui = new AppGui(LogManager.GetLogger("test"));
             var menu = ((NotifyIcon)typeof(AppGui).GetField("_notifyIcon", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gui)).ContextMenu;
             var open = menu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "Open");
@@ -187,6 +190,7 @@ namespace ZaldeVel.Tests
         [Fact]
         public void OnlyOneCopyRunsInASession()
         {
+            using var turn = ProgramIpcNames.Take();
             var program = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ZaldeVel.exe");
             var first = Process.Start(new ProcessStartInfo("mono", $"\"{program}\"") { UseShellExecute = false });
             try
